@@ -1,0 +1,87 @@
+// The start: plays the engine's part. It starts the local stand-in of the web servers, loads
+// scene 0 and runs frames, reading typed commands from standard input until `quit` or its end.
+using System;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+	public static void Main()
+	{
+		string web = LocalServer.Start();
+		System.Console.WriteLine("web stand-in at " + web);
+		Scenes.Start();
+		string line;
+		while ((line = System.Console.ReadLine()) != null)
+		{
+			string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) continue;
+			if (words[0] == "quit") break;
+			try { Run(words); }
+			catch (Exception e) { System.Console.WriteLine("command failed: " + e.Message); }
+		}
+		LocalServer.Stop();
+	}
+
+	static void Run(string[] words)
+	{
+		switch (words[0])
+		{
+			case "frames":
+				int n = int.Parse(words[1]);
+				for (int i = 0; i < n; i++) Engine.Frame();
+				break;
+			case "send":
+				Send(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+				break;
+			case "key":
+				KeyCode key = Key(words[1]);
+				Input.Press(key);
+				Engine.Frame();
+				Input.Release(key);
+				break;
+			case "hold":
+				Input.Press(Key(words[1]));
+				break;
+			case "release":
+				Input.Release(Key(words[1]));
+				break;
+			case "look":
+				Look();
+				break;
+			case "scene":
+				System.Console.WriteLine("scene " + Application.loadedLevel + " \"" + Application.loadedLevelName + "\"");
+				foreach (GameObject root in Engine.Roots)
+					System.Console.WriteLine("  " + root.name + (root.activeSelf ? "" : " (inactive)") + ": "
+						+ string.Join(", ", root.GetComponents<Component>().Select(c => c.GetType().Name)));
+				break;
+			case "load":
+				Engine.LoadSceneNow(int.Parse(words[1]));
+				break;
+			default:
+				System.Console.WriteLine("commands: frames N | send TYPE METHOD [ARG] | key NAME | hold NAME | release NAME | look | scene | load N | quit");
+				break;
+		}
+	}
+
+	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
+
+	/// <summary>What a tapped button does (NGUI's UIButtonMessage): the message to the first active component of the type.</summary>
+	static void Send(string typeName, string method, string arg)
+	{
+		Type type = Engine.FindType(typeName);
+		Component target = type == null ? null : Object.FindObjectsOfType(type).Cast<Component>().FirstOrDefault();
+		if (target == null) { System.Console.WriteLine("no active " + typeName); return; }
+		if (arg == null) target.SendMessage(method);
+		else target.SendMessage(method, arg);
+	}
+
+	static void Look()
+	{
+		foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
+			System.Console.WriteLine(Path(label.transform) + ": " + label.text);
+	}
+
+	static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+}

@@ -1,0 +1,34 @@
+// Stand-in for Unity's Debug: each message is one line on standard output.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static bool isDebugBuild { get { return false; } }
+		static void Write(string level, object message)
+		{
+			string text = (message == null ? "Null" : message.ToString()).Replace("\r", "").Replace("\n", " | ");
+			System.Console.Out.WriteLine(level + text);
+		}
+		public static void Log(object message) { Write("", message); }
+		public static void Log(object message, Object context) { Write("", message); }
+		public static void LogWarning(object message) { Write("Warning: ", message); }
+		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
+		public static void LogError(object message) { Write("Error: ", message); }
+		public static void LogError(object message, Object context) { Write("Error: ", message); }
+		public static void LogException(Exception exception) { Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " at " + FirstFrame(exception)); }
+		static string FirstFrame(Exception e)
+		{
+			string st = e.StackTrace ?? "";
+			int i = st.IndexOf('\n');
+			return (i < 0 ? st : st.Substring(0, i)).Trim();
+		}
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void Break() { }
+	}
+}

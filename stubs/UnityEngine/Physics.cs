@@ -1,0 +1,227 @@
+// Stand-in for Unity's physics, kept plain: a Rigidbody turns gravity and forces into velocity
+// and position at each FixedUpdate; raycasts and overlaps test colliders' bounds; trigger and
+// collision messages are sent when two bounds begin or stop overlapping. No collision response.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity;
+		public Vector3 angularVelocity;
+		public bool useGravity = true;
+		public bool isKinematic;
+		public float mass = 1f;
+		public float drag;
+		public float angularDrag = 0.05f;
+		public bool freezeRotation;
+		public RigidbodyConstraints constraints;
+		public bool detectCollisions = true;
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+		public void AddForce(Vector3 force, ForceMode mode)
+		{
+			switch (mode)
+			{
+				case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
+				case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
+				case ForceMode.Impulse: velocity += force / mass; break;
+				case ForceMode.VelocityChange: velocity += force; break;
+			}
+		}
+		public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force)); }
+		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
+		public void MovePosition(Vector3 p) { transform.position = p; }
+		public void MoveRotation(Quaternion r) { transform.rotation = r; }
+		public void Sleep() { velocity = Vector3.zero; }
+		public void WakeUp() { }
+
+		internal void Integrate(float dt)
+		{
+			if (isKinematic) return;
+			if (useGravity) velocity += Physics.gravity * dt;
+			if (drag > 0f) velocity *= Math.Max(0f, 1f - drag * dt);
+			Vector3 v = velocity;
+			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
+			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
+			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+			velocity = v;
+			transform.position += v * dt;
+		}
+	}
+
+	[Flags]
+	public enum RigidbodyConstraints
+	{
+		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
+		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+	}
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+	public class Collider : Component
+	{
+		bool m_enabled = true;
+		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+		public bool isTrigger;
+		public PhysicMaterial material;
+		public Rigidbody attachedRigidbody
+		{
+			get { for (Transform t = transform; t != null; t = t.parent) { var r = t.gameObject.GetComponents<Rigidbody>().FirstOrDefault(); if (r != null) return r; } return null; }
+		}
+		internal virtual Vector3 LocalSize { get { return Vector3.one; } }
+		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
+		public Bounds bounds
+		{
+			get
+			{
+				Vector3 s = Vector3.Scale(transform.lossyScale, LocalSize);
+				return new Bounds(transform.TransformPoint(LocalCenter), new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)));
+			}
+		}
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+		{
+			hitInfo = default(RaycastHit);
+			if (!bounds.IntersectRay(ray, out float d) || d > distance) return false;
+			hitInfo = new RaycastHit { collider = this, distance = d, point = ray.GetPoint(d), normal = -ray.direction };
+			return true;
+		}
+		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
+		internal bool Live { get { return !m_destroyed && m_enabled && gameObject.activeInHierarchy; } }
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+		internal override Vector3 LocalSize { get { return size; } }
+		internal override Vector3 LocalCenter { get { return center; } }
+	}
+	public class SphereCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+		internal override Vector3 LocalSize { get { return Vector3.one * radius * 2f; } }
+		internal override Vector3 LocalCenter { get { return center; } }
+	}
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+		public float height = 2f;
+		public int direction = 1;
+		internal override Vector3 LocalSize { get { var s = Vector3.one * radius * 2f; s[direction] = Math.Max(height, radius * 2f); return s; } }
+		internal override Vector3 LocalCenter { get { return center; } }
+	}
+	public class MeshCollider : Collider { }
+	public class PhysicMaterial : Object { }
+
+	public class Collision
+	{
+		public Collider collider { get; internal set; }
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
+		public Vector3 relativeVelocity { get; internal set; }
+		public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
+	}
+	public struct ContactPoint
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+	}
+
+	public static class Physics
+	{
+		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+		public const int DefaultRaycastLayers = -5;
+		public const int AllLayers = -1;
+		static readonly HashSet<(Collider, Collider)> s_ignored = new HashSet<(Collider, Collider)>();
+		static HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
+
+		static IEnumerable<Collider> All(int layerMask)
+		{
+			return Object.FindObjectsOfType<Collider>().Where(c => c.Live && (layerMask & (1 << c.gameObject.layer)) != 0);
+		}
+
+		public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }
+		public static void IgnoreCollision(Collider a, Collider b, bool ignore)
+		{
+			if (ignore) { s_ignored.Add((a, b)); s_ignored.Add((b, a)); }
+			else { s_ignored.Remove((a, b)); s_ignored.Remove((b, a)); }
+		}
+
+		public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, AllLayers); }
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
+		{
+			return All(layerMask).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(origin, direction, float.PositiveInfinity); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Raycast(origin, direction, out RaycastHit h, distance, layerMask); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, float.PositiveInfinity); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
+		public static bool Raycast(Ray ray, float distance) { return Raycast(ray, out RaycastHit h, distance); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+		{
+			hitInfo = default(RaycastHit);
+			bool found = false;
+			foreach (Collider c in All(layerMask))
+			{
+				if (c.Raycast(ray, out RaycastHit h, distance) && (!found || h.distance < hitInfo.distance)) { hitInfo = h; found = true; }
+			}
+			return found;
+		}
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(new Ray(origin, direction), distance); }
+		public static RaycastHit[] RaycastAll(Ray ray, float distance)
+		{
+			var hits = new List<RaycastHit>();
+			foreach (Collider c in All(AllLayers)) if (c.Raycast(ray, out RaycastHit h, distance)) hits.Add(h);
+			return hits.ToArray();
+		}
+
+		internal static void Step(float dt)
+		{
+			var colliders = Object.FindObjectsOfType<Collider>().Where(c => c.Live).ToList();
+			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>()) rb.Integrate(dt);
+			var now = new HashSet<(Collider, Collider)>();
+			var moving = colliders.Where(c => c.attachedRigidbody != null).ToList();
+			foreach (Collider a in moving)
+				foreach (Collider b in colliders)
+				{
+					if (a == b || a.attachedRigidbody == b.attachedRigidbody || s_ignored.Contains((a, b))) continue;
+					var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
+					if (now.Contains(pair) || !a.bounds.Intersects(b.bounds)) continue;
+					now.Add(pair);
+					Notify(pair, s_touching.Contains(pair) ? "Stay" : "Enter");
+				}
+			foreach (var pair in s_touching)
+				if (!now.Contains(pair) && pair.Item1 != null && pair.Item2 != null && pair.Item1.gameObject.activeInHierarchy && pair.Item2.gameObject.activeInHierarchy)
+					Notify(pair, "Exit");
+			s_touching = now;
+		}
+
+		static void Notify((Collider a, Collider b) p, string phase)
+		{
+			if (p.a == null || p.b == null) return;
+			if (p.a.isTrigger || p.b.isTrigger)
+			{
+				p.a.gameObject.SendMessage("OnTrigger" + phase, p.b, SendMessageOptions.DontRequireReceiver);
+				if (p.b != null && p.a != null) p.b.gameObject.SendMessage("OnTrigger" + phase, p.a, SendMessageOptions.DontRequireReceiver);
+			}
+			else
+			{
+				Vector3 rv = (p.a.attachedRigidbody?.velocity ?? Vector3.zero) - (p.b.attachedRigidbody?.velocity ?? Vector3.zero);
+				p.a.gameObject.SendMessage("OnCollision" + phase, new Collision { collider = p.b, relativeVelocity = rv }, SendMessageOptions.DontRequireReceiver);
+				if (p.b != null && p.a != null) p.b.gameObject.SendMessage("OnCollision" + phase, new Collision { collider = p.a, relativeVelocity = -rv }, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+	}
+}
