@@ -34,6 +34,8 @@ public static class Scenes
 		{
 			case 0:
 				Root("Main Camera", typeof(Camera)).tag = "MainCamera";
+				Root("SystemTimeManager", typeof(SystemTimeManager));
+				Root("ADInit", typeof(ADInit));
 				break;
 			default:
 				Root("Main Camera", typeof(Camera)).tag = "MainCamera";

@@ -42,7 +42,7 @@ namespace UnityEngine
 		/// <summary>Drops every object, coroutine and pending call: a fresh start of the player.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_objects.ToList()) go.m_destroyed = true;
+			foreach (GameObject go in s_objects.ToList()) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }
 			s_objects.Clear(); s_components.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_destroys.Clear(); s_asyncOps.Clear();
 			s_pendingScene = -1; s_frameCount = 0; ExceptionCount = 0;
 			Application.loadedLevel = -1; Application.loadedLevelName = "";

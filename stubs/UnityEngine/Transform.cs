@@ -89,6 +89,22 @@ namespace UnityEngine
 			Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
 		}
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get
+			{
+				Vector3 o = InverseTransformPoint(Vector3.zero);
+				return Matrix4x4.Affine(InverseTransformPoint(Vector3.right) - o, InverseTransformPoint(Vector3.up) - o, InverseTransformPoint(Vector3.forward) - o, o);
+			}
+		}
+		public Matrix4x4 localToWorldMatrix
+		{
+			get
+			{
+				Vector3 o = TransformPoint(Vector3.zero);
+				return Matrix4x4.Affine(TransformPoint(Vector3.right) - o, TransformPoint(Vector3.up) - o, TransformPoint(Vector3.forward) - o, o);
+			}
+		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 

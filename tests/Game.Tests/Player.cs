@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>Starts the program as the host does, in a fresh data folder, and runs its frames.</summary>
+public static class Player
+{
+	public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+
+	public static void Start(bool keepData = false)
+	{
+		if (!keepData && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+		Environment.SetEnvironmentVariable(Application.DataPathSetting, DataPath);
+		LocalServer.Start();
+		Engine.Reset();
+		PlayerPrefs.Reload();
+		Scenes.Start();
+	}
+
+	/// <summary>Runs frames until the condition holds; a web answer comes in real time, so it waits a little between frames.</summary>
+	public static bool RunUntil(Func<bool> condition, int maxFrames = 1200)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			Engine.Frame();
+			if (condition()) return true;
+			Thread.Sleep(2);
+		}
+		return false;
+	}
+}
