@@ -21,6 +21,7 @@ public static class Program
 			try { Run(words); }
 			catch (Exception e) { System.Console.WriteLine("command failed: " + e.Message); }
 		}
+		Engine.Quit();
 		LocalServer.Stop();
 	}
 

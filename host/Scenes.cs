@@ -30,16 +30,58 @@ public static class Scenes
 
 	static void Build(int index)
 	{
+		GameObject camera = Root("Main Camera", typeof(Camera));
+		camera.tag = "MainCamera";
 		switch (index)
 		{
 			case 0:
-				Root("Main Camera", typeof(Camera)).tag = "MainCamera";
+				Root("UI Root", typeof(UIManagerBoot));
+				Root("SaveGame", typeof(SaveGame));
+				Root("SyncGame", typeof(SyncGame));
+				Root("ExternalSDKTools", typeof(ExternalSDKTools));
+				Root("PlayerDiamondManager", typeof(PlayerDiamondManager));
 				Root("SystemTimeManager", typeof(SystemTimeManager));
+				Root("ChallengeManager", typeof(ChallengeManager));
+				Root("ClientAndSerManager", typeof(ClientAndSerManager));
+				Root("UIStoreManager", typeof(UIStoreManager));
+				Root("ShareManager", typeof(ShareManager));
+				Root("CDKeyManager", typeof(CDKeyManager));
 				Root("ADInit", typeof(ADInit));
 				break;
+			case 1:
+				camera.AddComponent<AudioSource>();
+				Root("UI Root", typeof(UIManagerMain));
+				Root("ScreenStart", typeof(ScreenStart));
+				Root("ScreenChallengeMap", typeof(ScreenChallengeMap));
+				Root("ChallengeList", typeof(ChallengeList));
+				Root("ScreenSuitsManager", typeof(ScreenSuitsManager));
+				Root("TipsPanelUI", typeof(TipsPanelUI));
+				break;
+			case 10:
+				Root("UI Root", typeof(Camera), typeof(UIManagerTutorials));
+				break;
+			case 11:
+				Root("UI Root", typeof(Camera), typeof(UIManagerAlbum));
+				break;
+			case 20:
+				Level(camera, typeof(GridWorldBonusLevel), typeof(UIManagerInGame));
+				break;
+			case 21:
+				Level(camera, typeof(GridWorldEndless), typeof(UIManagerEndless));
+				break;
 			default:
-				Root("Main Camera", typeof(Camera)).tag = "MainCamera";
+				if (index >= g_Globals.m_cutsceneBase) Root("UI Root", typeof(Camera), typeof(UIManagerCutscene));
+				else Level(camera, typeof(GridWorld), typeof(UIManagerInGame));
 				break;
 		}
+	}
+
+	/// <summary>A level scene: the main camera carries the level engine, its sound and water; the UI root its in-game UI.</summary>
+	static void Level(GameObject camera, System.Type world, System.Type userInterface)
+	{
+		camera.AddComponent(typeof(SoundMan));
+		camera.AddComponent(typeof(WaterSim));
+		var grid = (GridWorld)camera.AddComponent(world);
+		grid.m_userInterface = Root("UI Root", typeof(Camera), userInterface);
 	}
 }

@@ -92,14 +92,14 @@ public class ChallengeManager : MonoBehaviour {
 		//是否解锁
         LevelState lvlState = g_SaveData.m_curPlayer.GetLevel((int)indexMap[index]*8 + 7).GetState();
         if (lvlState == LevelState.Unlocked) {
-            PlayerPrefs.SetInt("state" + index, (int)ChallengeState.Unlock);
+            PlayerPrefs.SetInt("state" + index, (int)ChallengeState.unLocked);
             PlayerPrefs.Save();
-            return (int)ChallengeState.Unlock;
+            return (int)ChallengeState.unLocked;
         }
 		else{
-			PlayerPrefs.SetInt("state" + index, (int)ChallengeState.Lock);
+			PlayerPrefs.SetInt("state" + index, (int)ChallengeState.locked);
             PlayerPrefs.Save();
-			return (int)ChallengeState.Lock;
+			return (int)ChallengeState.locked;
 		}
 	}
 

@@ -27,7 +27,7 @@ public class ControlBase : MonoBehaviour
 	{
 	}
 
-	public Transform FindTransform(string name, Transform curr)
+	public Transform FindTransform(string name, Transform curr = null)
 	{
 		if (curr == null)
 		{

@@ -496,7 +496,7 @@ public class ControlBossW2 : ControlBoss
             GridTile tile = GetDeltaTile(delta, 0);
             if (tile != null && tile is GridTileIce)
             {
-                if (((GridTileIce)tile).m_move == GridTileIce.Move.None)
+                if (((GridTileIce)tile).m_move == TileMove.None)
                     tile.DoExplode();
             }
         }

@@ -114,19 +114,19 @@ internal class ControlBossW8Main : ControlBoss
 		if (m_currentPart == 0)
 		{
 			m_visual.animation.Play("Phase01_GoAway");
-			base.SoundMan.Play(m_sndAngry, base.transform.position);
+			SoundMan.Play(m_sndAngry, base.transform.position);
 			EnterBossState(BossState.Part2);
 		}
 		else if (m_currentPart == 1)
 		{
 			m_visual.animation.Play("Phase02_GoAway");
-			base.SoundMan.Play(m_sndAngry, base.transform.position);
+			SoundMan.Play(m_sndAngry, base.transform.position);
 			EnterBossState(BossState.Part3);
 		}
 		else
 		{
 			m_visual.animation.Play("Phase03_End");
-			base.SoundMan.Play(m_sndDeath, base.transform.position);
+			SoundMan.Play(m_sndDeath, base.transform.position);
 			if (m_particlePrefab != null)
 			{
 				// Spawned before the eye is destroyed because they use its position.
@@ -173,7 +173,7 @@ internal class ControlBossW8Main : ControlBoss
 		LevelLayer sceneryLayer = selLevel.GetSceneryLayer();
 		m_world.m_camRumbleAmountLF = Mathf.Max(m_world.m_camRumbleAmountLF, 1f);
 		m_world.m_camRumbleAmountHF = Mathf.Max(m_world.m_camRumbleAmountHF, 1f);
-		base.SoundMan.Play(m_sndDestroyGround, base.transform.position);
+		SoundMan.Play(m_sndDestroyGround, base.transform.position);
 		int num = 0;
 		bool flag = false;
 		bool flag2 = false;
@@ -342,7 +342,7 @@ internal class ControlBossW8Main : ControlBoss
 			}
 			if (m_animTimer > 3.5f && !m_sndSniffPlayed)
 			{
-				base.SoundMan.Play(m_sndSniff, base.transform.position);
+				SoundMan.Play(m_sndSniff, base.transform.position);
 				m_sndSniffPlayed = true;
 			}
 			if (m_world.m_cutsceneState == CutsceneState.C4_FocusPlayer)
@@ -408,7 +408,7 @@ internal class ControlBossW8Main : ControlBoss
 			{
 				if (!m_part3SoundEyeUpPlayed)
 				{
-					base.SoundMan.Play(m_sndEyeUp, base.transform.position);
+					SoundMan.Play(m_sndEyeUp, base.transform.position);
 					m_part3SoundEyeUpPlayed = true;
 				}
 				if (m_eye.m_isDeadly)
@@ -429,7 +429,7 @@ internal class ControlBossW8Main : ControlBoss
 					UpdateEye();
 					m_eye.SetVisible(false);
 					m_visual.animation.Play("Phase03_Intro");
-					base.SoundMan.Play(m_sndCutscene, base.transform.position);
+					SoundMan.Play(m_sndCutscene, base.transform.position);
 					base.transform.position = m_world.m_bossFight.m_bossPartPosition[m_currentPart].position;
 				}
 			}
@@ -450,7 +450,7 @@ internal class ControlBossW8Main : ControlBoss
 				{
 					if (!m_part3SoundEyeDownPlayed)
 					{
-						base.SoundMan.Play(m_sndEyeDown, base.transform.position);
+						SoundMan.Play(m_sndEyeDown, base.transform.position);
 						m_part3SoundEyeDownPlayed = true;
 					}
 					m_moveEye = true;

@@ -329,7 +329,7 @@ public class ControlCloud : ControlBase
 				} else if (pushDirection != TilePush.None && gridTile.CanPush ()) { // ALWAYS need to check this BEFORE dig (climbing cubes goes way faster that way)
 					TilePushResult pushResult = gridTile.DoPush (pushDirection, true);
 
-					if (pushResult == TilePushResult.Success) {
+					if (pushResult == TilePushResult.Ok) {
 						if (m_ctrlPlayer.m_visual && m_ctrlPlayer.m_visual.animation) {
 							m_ctrlPlayer.m_visual.animation.Play ("DigSide");
 						}

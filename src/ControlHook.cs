@@ -212,7 +212,7 @@ public class ControlHook : ControlProjectile
 									destroyIt = true;
 								}
 								
-								if (ctrlBase.Die(ControlBase.DieMode.Hook) > 0)
+								if (ctrlBase.Die(DieMode.Hook) > 0)
 								{
 									SoundMan.Play(m_sndHitEnemy, transform.position);							
 								}

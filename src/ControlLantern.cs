@@ -75,7 +75,7 @@ public class ControlLantern : ControlProjectile
 				// Frozen creatures are not affected. They only produce the hit sound.
 				if (!ctrlBase.IsFrozen())
 				{	
-					ctrlBase.Die(ControlBase.DieMode.Latern);
+					ctrlBase.Die(DieMode.Latern);
 					
 					// Checked after Die, so the capture sound plays when this hit put the creature
 					// in a bubble.

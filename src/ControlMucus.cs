@@ -77,7 +77,7 @@ public class ControlMucus : ControlProjectile
 			if (ctrlBase)
 			{
 				// Every creature is hit here, frozen or not, unlike the lantern.
-				ctrlBase.Die(ControlBase.DieMode.Shot);
+				ctrlBase.Die(DieMode.Shot);
 				SoundMan.Play(m_sndHitEnemy, transform.position);
 			}
 			else

@@ -364,7 +364,7 @@ public class ControlPlat : ControlBase {
 					if (m_ctrlPlayer.m_isSuperTimer < 0 || !tile.CanDie()) {
 						if (pushDir != TilePush.None && tile.CanPush()) {
 							TilePushResult pushResult = tile.DoPush(pushDir, true);
-							if (pushResult == TilePushResult.Normal) {
+							if (pushResult == TilePushResult.Ok) {
 								if (m_ctrlPlayer.m_visual && m_ctrlPlayer.m_visual.animation) {
 									m_ctrlPlayer.m_visual.animation.Play("DigSide");
 								}

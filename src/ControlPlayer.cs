@@ -1483,9 +1483,9 @@ public class ControlPlayer : ControlBase {
                     m_currRight = Input.GetKey(KeyCode.RightArrow) || m_touchRight;
                     m_currLeft = Input.GetKey(KeyCode.LeftArrow) || m_touchLeft;
 
-                    if(g_AllLevels.GetGameMode() == GameMode.Normal || g_AllLevels.GetGameMode() == GameMode.Challenge) {
+                    if(g_AllLevels.GetGameMode() == GameMode.Story || g_AllLevels.GetGameMode() == GameMode.Challenge) {
                         // Some tutorial states lock everything but the action button.
-                        if ((hud.m_showTutorial == ShowTutorial.Action && g_AllLevels.GetGameMode() == GameMode.Normal && SuitChoosePanel.suitIndex == 1 && NewTutorialManager.GetTutorialPass(Gadget.Arrow) == false) ||
+                        if ((hud.m_showTutorial == ShowTutorial.Action && g_AllLevels.GetGameMode() == GameMode.Story && SuitChoosePanel.suitIndex == 1 && NewTutorialManager.GetTutorialPass(Gadget.Arrow) == false) ||
                             (NewTutorialManager.tutorialPause || hud.m_showTutorial == ShowTutorial.Super)) {
                             m_currDig = false;
                             m_currRight = false;
@@ -1557,7 +1557,7 @@ public class ControlPlayer : ControlBase {
 			}
 
             if (m_world.m_userInterface && hud.m_showTutorial != ShowTutorial.None && m_world.m_cutsceneState == CutsceneState.None) {
-                if (g_AllLevels.GetGameMode() == GameMode.Normal) {
+                if (g_AllLevels.GetGameMode() == GameMode.Story) {
                     if (hud.m_showTutorial == ShowTutorial.BasicButtons) {
                         if (m_currLeft || m_currRight || m_currDig) {
                             m_world.m_userInterface.SendMessage("HideTutorial");
@@ -1661,7 +1661,7 @@ public class ControlPlayer : ControlBase {
 							}
 						} else if(push != TilePush.None && pushTile.CanPush()) {
 							TilePushResult pushResult = pushTile.DoPush(push, true);
-							if(pushResult == TilePushResult.Pushed) {
+							if(pushResult == TilePushResult.Ok) {
 								if(m_visual && m_visual.animation) {
 									m_visual.animation.Play("DigSide");
 								}
@@ -2623,7 +2623,7 @@ public class ControlPlayer : ControlBase {
         m_world.m_lastPlayerDeathPos = transform.position;
         m_world.m_lastPlayerDeathMode = mode;
 		
-		if(g_AllLevels.GetGameMode() == GameMode.Normal && g_AllLevels.GetSelLevelIndex() == 0 && !g_SaveData.m_curPlayer.GetAchievements().IsUnlocked(Achievement.DEAD_LEVEL_1)) {
+		if(g_AllLevels.GetGameMode() == GameMode.Story && g_AllLevels.GetSelLevelIndex() == 0 && !g_SaveData.m_curPlayer.GetAchievements().IsUnlocked(Achievement.DEAD_LEVEL_1)) {
 			g_SaveData.m_curPlayer.GetAchievements().New(Achievement.DEAD_LEVEL_1);
 		}
 		

@@ -99,7 +99,7 @@ public class ControlSnowball : ControlProjectile
 				{
                     // The mode records whether the player threw it. Checking IsFrozen afterwards
                     // picks the freeze sound or the plain hit sound.
-                    cb.Die((this.m_owner is ControlPlayer) ? DieMode.SnowballPlayer : DieMode.SnowballAuto);
+                    cb.Die((this.m_owner is ControlPlayer) ? DieMode.FrozenPlayer : DieMode.Frozen);
 				
 					if (cb.IsFrozen())
 						SoundMan.Play(m_sndFreeze, transform.position);

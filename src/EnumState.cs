@@ -226,17 +226,6 @@ public enum EnemyBehavior
     PathMoveGhost
 };
 
-public enum EnemyShootMode
-{
-    None,
-    PlayerOnSightColumn,
-    PlayerOnSightLine,
-    PlayerAtLine,
-    FireAtWill,
-    AttackJump,
-    Shoot4AndRotate
-};
-
 // Enums for maps
 public enum LiquidTileType
 {
@@ -363,12 +352,6 @@ public enum ChallengeState
     notOpen = 0,       
     locked = 1,        
     unLocked = 2,      
-}
-
-public enum ExpBarType
-{
-    Static,
-    Notification,
 }
 
 //Christmas

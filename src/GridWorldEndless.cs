@@ -331,13 +331,13 @@ public class GridWorldEndless : GridWorld
 				if(permaGlueMightAdd)
 				{
 					// which glue				
-					int rndPerma = UnityEngine.Random.Range(0, g_AllLevels.m_endlessGlues[(int)EndlessGlueType.PowerUpPerma].Count);
+					int rndPerma = UnityEngine.Random.Range(0, g_AllLevels.m_endlessGlues[(int)EndlessGlueType.Bonus].Count);
 					
 					// bottom or top..
 					bool invertPerma = UnityEngine.Random.Range(0, 2) == 0 ? false : true;
 					
 					// append...
-					permaGlueBlock = g_AllLevels.m_endlessGlues[(int)EndlessGlueType.PowerUpPerma][rndPerma].GetCopy(invertPerma);
+					permaGlueBlock = g_AllLevels.m_endlessGlues[(int)EndlessGlueType.Bonus][rndPerma].GetCopy(invertPerma);
 					
 					// can is be added?
 					if(currentLevelHeight + permaGlueBlock.GetSceneryLayer().m_height > m_levelSizeBudget)

@@ -210,7 +210,7 @@ public class LevelData
                 int entTile = m_entities.m_tiles[y,x];
                 if (entTile == (int)EntityType.ent_star_blue || entTile == (int)EntityType.ent_star_purple)
                 {
-                    StarType star = entTile == (int)EntityType.ent_star_blue ? StarType.Blue : StarType.Purple;
+                    StarType star = entTile == (int)EntityType.ent_star_blue ? StarType.Normal : StarType.Golden;
                     starList.Add (star); 
                 }
             }

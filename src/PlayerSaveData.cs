@@ -303,7 +303,7 @@ public class PlayerSaveData : BaseSaveData
         {
             // Worlds and levels still in the Clean state are left out, which keeps the stored data
             // small. Deserialize leaves any missing key at the defaults that SetDefaults set.
-            if (m_worlds[w].GetState() != CompletionState.Clean)
+            if ((int)m_worlds[w].GetState() != (int)CompletionState.Clean)
             {
                 dataBase["world" + w] = m_worlds[w].Serialize();
             }
@@ -311,7 +311,7 @@ public class PlayerSaveData : BaseSaveData
 
         for (int l = 0; l < m_levels.Length; l++)
         {
-            if (m_levels[l].GetState() != CompletionState.Clean)
+            if ((int)m_levels[l].GetState() != (int)CompletionState.Clean)
             {
                 dataBase["level" + l] = m_levels[l].Serialize();
             }

@@ -174,8 +174,8 @@ public class ScreenChallengeMap : MonoBehaviour {
 
 			int param = ChallengeManager._instance.GetTotalStarsTakenCount(2);
 			// At 24 or more stars the completion text is shown; below that the text takes the
-			// map's number value.
-			nameLabel.text = param >= 24 ? LanguageConfigManager.Instance.getLanguage("LC_00475"): LanguageConfigManager.Instance.getLanguage ("winterActivity_004",ChallengeManager._instance.m_ChallengeDatas[2].number);
+			// stars taken so far.
+			nameLabel.text = param >= 24 ? LanguageConfigManager.Instance.getLanguage("LC_00475"): LanguageConfigManager.Instance.getLanguage ("winterActivity_004",param);
             panelLocked.SetActive(false);
             panelLevelList.SetActive(true);
 

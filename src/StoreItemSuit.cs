@@ -6,7 +6,7 @@ public class StoreItemSuit : MonoBehaviour
 
     public void ButtonPress()
     {
-        if (payType == PayType.RMB)
+        if (payType == PayType.Money)
         {
             ExternalSDKTools.getInstance().Purchase(payKey, 0, 0);
         }

@@ -118,7 +118,7 @@ public class UIExpBar : MonoBehaviour
                 // number, so the bar can lag behind the label.
                 if (m_targetExpValue > m_expValue)
                 {
-                    m_expValue = g_Misc.InterpolPoints(m_expValue, m_targetExpValue, 8, dt);
+                    m_expValue = g_Misc.InterpolPoints(m_expValue, m_targetExpValue, 8, dt, 1);
                     m_expBarSprite.fillAmount = g_Misc.InterpolReal(m_expBarSprite.fillAmount, m_targetFill, 4, dt);
                     m_expLabel.text = g_Misc.PointsToString((int)m_expValue) + " \\xp";
                 }

@@ -7,7 +7,7 @@ public class UIManager : ControlBase
 {
     public static UIManager instance;
 
-    public static GameState m_levelUpLastGameState = GameState.NULL;
+    public static GameState m_levelUpLastGameState = GameState.Null;
 
     public Texture2D[] m_suitIcons;
 

@@ -1471,7 +1471,7 @@ public class UIManagerAlbum : UIManager
             m_isBuyingPacks = true;
             DiamondCommodityMessage pd = PlayerDiamondManager.Instance.DiamondPriceList[index];
             Debug.LogError("Buy: " + pd.Name + "_" + pd.Present + "_" + pd.DiamondNumber);
-            ExternalSDKTools.getInstance().SelvovexRecord("buy", pd.Name, "0", pd.Present, pd.DiamondNumber);
+            ExternalSDKTools.getInstance().ZhiyishuRecord("buy", pd.Name, "0", pd.Present, pd.DiamondNumber);
             SDKBuyCallBack(PlayerDiamondManager.Instance.DiamondPriceList[index].Key);
         }
         else

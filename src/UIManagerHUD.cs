@@ -193,10 +193,10 @@ public class UIManagerHUD : UIManager
 
 		// Set Tutorial Enabled if first World #1 level entered
 		m_needConnectFBRankings = !g_SaveData.m_curPlayer.GetFacebook().IsConnected( );
-		// Game modes other than MainGame and Challenge always keep None, so no tutorial shows in
+		// Game modes other than Story and Challenge always keep None, so no tutorial shows in
 		// them.
 		m_showTutorial = ShowTutorial.None;
-		if( g_AllLevels.GetGameMode() == GameMode.MainGame ||
+		if( g_AllLevels.GetGameMode() == GameMode.Story ||
 			g_AllLevels.GetGameMode() == GameMode.Challenge )
 		{
 			// The super tutorial wins over the basic ones. It is only chosen when the gadget is
@@ -212,12 +212,12 @@ public class UIManagerHUD : UIManager
 			{
 				// Index 0 gets the basic buttons tutorial and index 1 gets the action button
 				// tutorial.
-				m_showTutorial = g_AllLevels.GetSelLevelIndex() == 0 ? ShowTutorial.BasicButtons : ShowTutorial.BasicActionButton;
+				m_showTutorial = g_AllLevels.GetSelLevelIndex() == 0 ? ShowTutorial.BasicButtons : ShowTutorial.Action;
 			}
 		}
 
 		// Set Min Alpha value for buttons Start
-		if( g_AllLevels.GetGameMode() == GameMode.MainGame && g_AllLevels.GetSelLevelIndex() < m_levelMinAlphaStart )
+		if( g_AllLevels.GetGameMode() == GameMode.Story && g_AllLevels.GetSelLevelIndex() < m_levelMinAlphaStart )
 		{
 			// A floor of 1 means the buttons never fade in main game levels whose index is below
 			// m_levelMinAlphaStart (5 by default).
@@ -265,7 +265,7 @@ public class UIManagerHUD : UIManager
 		m_energyScore.Ajust( g_Globals.InitialHearts() );
 
 		// Start Cutscene should be played This level
-		if( g_AllLevels.GetGameMode() == GameMode.MainGame &&
+		if( g_AllLevels.GetGameMode() == GameMode.Story &&
 			(g_AllLevels.GetSelLevelIndex() + 1) / g_AllWorlds.GetSelWorldNum() == 8 )
 		{
 			// The skip button is enabled only when star 2 is both earned and the special star for

@@ -1238,7 +1238,7 @@ public class UIManagerInGame : UIManagerHUD
                     }
                 }
 
-                if (!m_gameControlsVisible && (m_world.m_cutsceneState == GridWorld.CutsceneState.Null))
+                if (!m_gameControlsVisible && (m_world.m_cutsceneState == CutsceneState.None))
                 {
                     m_gameControlsVisible = true;
 

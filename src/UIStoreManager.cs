@@ -116,7 +116,7 @@ public class UIStoreManager : MonoBehaviour
             }
             else
             {
-                if (g_SaveData.m_curPlayer.GetSuitType(i) != SuitType.None)
+                if (g_SaveData.m_curPlayer.GetSuitType(i) != SuitType.Locked)
                 {
                     AddSuitCount((Gadget)i, 999);
                 }

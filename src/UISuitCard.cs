@@ -177,7 +177,7 @@ public class UISuitCard : MonoBehaviour
 							m_blueTabText.text = Localization.Localize("Suits_Card_Freepass");
 						}
 						bool notUsedInChallenge = false;
-						if((int)m_info.m_gadget != (int)Gadget.NoGadget && g_SaveData.m_game.GetSuitState((int)m_info.m_gadget) == SuitState.UnlockedNew)
+						if((int)m_info.m_gadget != (int)Gadget.None && g_SaveData.m_game.GetSuitState((int)m_info.m_gadget) == SuitState.UnlockedNew)
 						{
 							if(m_isSuper)
 							{
@@ -389,7 +389,7 @@ public class UISuitCard : MonoBehaviour
 		//If the tutorial is in ice palace, only enable Arrow & NoGadget.
 		else if(suitTutorial == StorySuitTutorial.Stage_3)
 		{
-			if(m_info.m_gadget != Gadget.NoGadget && m_info.m_gadget != Gadget.Arrow)
+			if(m_info.m_gadget != Gadget.None && m_info.m_gadget != Gadget.Arrow)
 			{
 				NGUITools.SetActive(gameObject, false);
 				return;
@@ -414,7 +414,7 @@ public class UISuitCard : MonoBehaviour
 				NGUITools.SetActive(gameObject, false);
 			}
 
-			if(m_info.m_gadget != Gadget.NoGadget && m_info.m_gadget != Gadget.Arrow && m_info.m_gadget != Gadget.Bomb)
+			if(m_info.m_gadget != Gadget.None && m_info.m_gadget != Gadget.Arrow && m_info.m_gadget != Gadget.Bomb)
 			{
 				NGUITools.SetActive(gameObject, false);
 				return;

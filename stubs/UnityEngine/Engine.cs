@@ -208,6 +208,13 @@ namespace UnityEngine
 			AdvanceAsync();
 		}
 
+		/// <summary>Ends the run as the player does: OnApplicationQuit to every active script.</summary>
+		public static void Quit()
+		{
+			foreach (Component c in s_components.ToList())
+				if (!c.m_destroyed && c.gameObject.activeInHierarchy) Call(c, "OnApplicationQuit");
+		}
+
 		static List<Component> Live()
 		{
 			var list = new List<Component>();
@@ -431,7 +438,7 @@ namespace UnityEngine
 		static object Placeholder(Component owner, Type type, string name)
 		{
 			if (type == typeof(string)) return "";
-			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsArray) return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
 			if (type == typeof(GameObject)) return Child(owner, name).gameObject;
 			if (type == typeof(Transform)) return Child(owner, name);

@@ -71,6 +71,7 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		internal AnimationState(AnimationClip clip) { this.clip = clip; }
+		public static implicit operator bool(AnimationState s) { return s != null; }
 		public AnimationClip clip { get; private set; }
 		public string name { get { return clip.name; } }
 		public bool enabled { get; set; }

@@ -45,6 +45,14 @@ namespace UnityEngine
 		public static string LayerToName(int layer) { return layer >= 0 && layer < s_names.Count ? s_names[layer] : ""; }
 	}
 
+	/// <summary>Unity's immediate-mode GUI: nothing is drawn and no button is ever pressed.</summary>
+	public static class GUI
+	{
+		public static void Label(Rect position, string text) { }
+		public static bool Button(Rect position, string text) { return false; }
+		public static string TextField(Rect position, string text) { return text; }
+	}
+
 	public static class QualitySettings
 	{
 		public static int level { get; private set; }

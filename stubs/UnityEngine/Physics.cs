@@ -23,6 +23,8 @@ namespace UnityEngine
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+		public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
+		public bool IsSleeping() { return !isKinematic && velocity.sqrMagnitude < 1e-4f; }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			switch (mode)

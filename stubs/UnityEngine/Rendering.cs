@@ -37,6 +37,7 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		public static Shader Find(string name) { return new Shader { name = name }; }
+		public int renderQueue { get; set; } = 2000;
 	}
 
 	public class Material : Object
@@ -61,6 +62,7 @@ namespace UnityEngine
 		public void SetTextureOffset(string name, Vector2 offset) { m_props[name + "_Offset"] = offset; }
 		public Vector2 GetTextureOffset(string name) { return Get(name + "_Offset", Vector2.zero); }
 		public void SetTextureScale(string name, Vector2 scale) { m_props[name + "_ST"] = scale; }
+		public Vector2 GetTextureScale(string name) { return Get(name + "_ST", Vector2.one); }
 		public bool HasProperty(string name) { return true; }
 		internal override Object CloneAsset() { return new Material(this); }
 	}
@@ -81,6 +83,7 @@ namespace UnityEngine
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 		public byte[] EncodeToPNG() { return new byte[0]; }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
+		public void SetPixels(Color[] colors) { if (colors.Length == m_pixels.Length) colors.CopyTo(m_pixels, 0); }
 		public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? m_pixels[y * width + x] : Color.clear; }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }

@@ -1,0 +1,246 @@
+using UnityEngine;
+
+/// <summary>
+/// The main menu. Each GameState shows the panel named after it ("Start", "Map", "ChooseSuit"...).
+/// Another scene picks the state the menu opens in through m_startState before it loads the menu.
+/// </summary>
+public class UIManagerMain : UIManager
+{
+	public static UIManagerMain Instance;
+
+	/// <summary>
+	/// Static so another scene can choose the first screen before this scene loads; it keeps its
+	/// value across scene loads.
+	/// </summary>
+	public static GameState m_startState = GameState.Start;
+
+	/// <summary>
+	/// The menu fades in from this colour; a cutscene that ends in white asks for white.
+	/// </summary>
+	public static Color m_colorOverlay = Color.black;
+
+	public static bool m_showAlbumBalloon = false;
+
+	public static bool buySuitSuccess = false;
+
+	/// <summary>
+	/// Set when a failed level sends the player to the help page of the recommended suit.
+	/// </summary>
+	public static bool recommendFromeFail = false;
+
+	public static SetRecommendData m_SetRecommendData;
+	public static SuitInfo recommendSuitInfo;
+
+	// One per gadget, in Gadget order.
+	public Transform[] m_suitPrefabs;
+
+	[HideInInspector]
+	public GameState m_state = GameState.Null;
+
+	/// <summary>
+	/// Set before an SDK purchase made from a suit's help page.
+	/// </summary>
+	[HideInInspector]
+	public bool IsPageBuy = false;
+
+	private UIWidget m_overlay;
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	public override void Start()
+	{
+		base.Start();
+
+		m_showAlbumBalloon = g_SaveData.m_curPlayer.HasPacksButNeverUsedAlbum();
+
+		if (m_SetRecommendData != null)
+		{
+			foreach (Transform suit in m_suitPrefabs)
+			{
+				SuitInfo info = suit.GetComponent<SuitInfo>();
+				if (info != null && (int)info.m_gadget == m_SetRecommendData.suitIndex - 1)
+					recommendSuitInfo = info;
+			}
+		}
+
+		Transform overlay = FindTransform("ColorOverlay", transform);
+		if (overlay != null)
+			m_overlay = overlay.GetComponent<UIWidget>();
+		if (m_overlay != null)
+		{
+			NGUITools.SetActive(m_overlay.gameObject, true);
+			m_overlay.color = m_colorOverlay;
+			m_overlay.alpha = 1f;
+		}
+		m_colorOverlay = Color.black;
+
+		SetFirstPayButton();
+		SetBuySuitAll();
+
+		// Null first so EnterGameState never returns early on the start screen.
+		m_state = GameState.Null;
+		EnterGameState(m_startState);
+	}
+
+	void OnDestroy()
+	{
+		if (Instance == this)
+			Instance = null;
+	}
+
+	void Update()
+	{
+		// Lives keep regenerating while the menu is open.
+		g_SaveData.m_game.UpdateLifeRegen(false);
+
+		if (m_overlay != null && m_overlay.alpha > 0f)
+		{
+			m_overlay.alpha = Mathf.Max(0f, m_overlay.alpha - Time.deltaTime * 2f);
+			if (m_overlay.alpha <= 0f)
+				NGUITools.SetActive(m_overlay.gameObject, false);
+		}
+
+		if (buySuitSuccess)
+		{
+			buySuitSuccess = false;
+
+			foreach (UISuitCard card in GetComponentsInChildren<UISuitCard>(true))
+			{
+				card.SetupCard(card.m_mode, g_SaveData.m_game.GetSuitState((int)card.m_info.m_gadget) != SuitState.Locked);
+			}
+			SetBuySuitAll();
+		}
+	}
+
+	public override void EnterGameState(GameState newState)
+	{
+		if (m_state == newState)
+			return;
+
+		// The panel of the state being left is hidden before m_state is replaced.
+		if (m_state != GameState.Null)
+			SetVisibility(m_state.ToString(), false);
+
+		m_state = newState;
+
+		switch (m_state)
+		{
+			case GameState.HelpSuit:
+				if (recommendFromeFail)
+				{
+					recommendFromeFail = false;
+					if (recommendSuitInfo != null)
+						m_selSuit = (int)recommendSuitInfo.m_gadget;
+				}
+				break;
+		}
+
+		if (m_state != GameState.Null)
+			SetVisibility(m_state.ToString(), true);
+	}
+
+	/// <summary>
+	/// Level buttons are named "ButtonLevel" and the level number of the selected world, as
+	/// "ButtonLevel03". An unlocked level goes on to the suit choice.
+	/// </summary>
+	public void ButtonLevel(GameObject sender)
+	{
+		int levelNum = int.Parse(sender.name.Substring("ButtonLevel".Length));
+		if (!g_AllWorlds.SetSelLevelNum(levelNum))
+			return;
+
+		if (!g_SaveData.m_curPlayer.GetLevel(g_AllLevels.GetSelLevelIndex()).IsUnlocked())
+			return;
+
+		g_AllLevels.SetGameMode(GameMode.Story);
+		EnterGameState(GameState.ChooseSuit);
+	}
+
+	/// <summary>
+	/// What the SDK sold from the menu, by product key: 6 is the challenges, 7 to 12 the suits
+	/// from index 3 to 8.
+	/// </summary>
+	public void SDKBuyCallBack(string strProduct)
+	{
+		int productNumber;
+		if (!int.TryParse(strProduct, out productNumber))
+			return;
+
+		if (productNumber == 6)
+		{
+			ChallengeManager._instance.ChallengeBuyed = true;
+		}
+		else if (productNumber >= 7 && productNumber <= 12)
+		{
+			g_SaveData.m_curPlayer.SuitUnlock(productNumber - 4);
+			buySuitSuccess = true;
+		}
+
+		// A suit bought from its help page returns to the suits.
+		if (IsPageBuy)
+		{
+			IsPageBuy = false;
+			if (m_state == GameState.HelpSuit)
+				EnterGameState(GameState.Suits);
+		}
+	}
+
+	public void TimeLimitAwardBuySuccess(string str)
+	{
+		PlayerDiamondManager.Instance.TimeLimitAwardFunction();
+		SetActiveElement("ButtonTimeLimit", false);
+	}
+
+	public void SetCanOpenTimeLimit()
+	{
+		SetActiveElement("ButtonTimeLimit", !PlayerDiamondManager.Instance.IsHaveTimeLimitAward);
+	}
+
+	public void SetBuySuitAll()
+	{
+		SetActiveElement("ButtonBuySuitAll", !g_SaveData.m_game.isAllSuitsUnlocked());
+	}
+
+	public void OpenFirstPayAwardPanel()
+	{
+		SetVisibility("DialogFirstPayAward", true);
+	}
+
+	public void SetFirstPayButton()
+	{
+		SetActiveElement("ButtonFirstPay", PlayerDiamondManager.Instance != null && PlayerDiamondManager.Instance.IsFirstPay);
+	}
+
+	public void OpenCDKeyCallBackPanel(string text)
+	{
+		Transform dialog = FindTransform("DialogCDKeyCallBack", transform);
+		if (dialog == null)
+			return;
+
+		FindTransform("LabelText", dialog).GetComponent<UILabel>().text = text;
+		SetVisibility("DialogCDKeyCallBack", true);
+	}
+
+	public void AudioPause()
+	{
+		if (audio != null)
+			audio.Pause();
+	}
+
+	public void AudioPlay()
+	{
+		if (audio != null)
+			audio.Play();
+	}
+
+	// Buttons that come and go with an offer are switched directly, not counted by SetVisibility.
+	private void SetActiveElement(string name, bool active)
+	{
+		Transform element = FindTransform(name, transform);
+		if (element != null)
+			NGUITools.SetActive(element.gameObject, active);
+	}
+}
