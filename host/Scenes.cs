@@ -58,6 +58,7 @@ public static class Scenes
 				Root("TipsPanelUI", typeof(TipsPanelUI));
 				break;
 			case 10:
+				camera.AddComponent<SoundMan>();
 				Root("UI Root", typeof(Camera), typeof(UIManagerTutorials));
 				break;
 			case 11:

@@ -41,7 +41,7 @@ public class SystemTimeManager : MonoBehaviour
         DateTime time;
         System.Globalization.DateTimeFormatInfo dtFormat = new System.Globalization.DateTimeFormatInfo();
 		dtFormat.ShortDatePattern = "yyyy-MM-dd-HH-mm-ss";
-        time = Convert.ToDateTime(timeString, dtFormat);
+        time = DateTime.ParseExact(timeString, dtFormat.ShortDatePattern, dtFormat);
         return time;
     }
 

@@ -113,7 +113,7 @@ public static class LocalServer
 		switch (page)
 		{
 			case "get_str_time":
-				return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+				return DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss", CultureInfo.InvariantCulture);
 			case "get_stamp_time":
 				return DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture);
 			case "index.html":
