@@ -1,0 +1,35 @@
+using UnityEngine;
+using Xunit;
+
+public class PurchaseTests
+{
+	[Fact]
+	public void DiamondsComeOnlyWhenTheStoreReportsThePayment()
+	{
+		Player.Start();
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu && PlayerDiamondManager.Instance.DiamondPriceList.Count > 0));
+		int diamonds = g_SaveData.m_curPlayer.GetTokens();
+
+		UIManagerMain.Instance.SendMessage("ButtonDialogBuyTokensPurchase01");
+		Player.RunUntil(() => false, 30);
+		Assert.Equal(diamonds, g_SaveData.m_curPlayer.GetTokens());
+
+		ExternalSDKTools.getInstance().SendMessage("BuySuccess", "");
+		Assert.Equal(diamonds + 10, g_SaveData.m_curPlayer.GetTokens());
+	}
+
+	[Fact]
+	public void ASuitCostsItsPriceInDiamondsAndIsRefusedWithoutThem()
+	{
+		Player.Start();
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu));
+		PlayerDiamondManager manager = PlayerDiamondManager.Instance;
+		int price = manager.SuitPriceList[(int)Gadget.Wings];
+		g_SaveData.m_curPlayer.DecTokens(g_SaveData.m_curPlayer.GetTokens());
+
+		Assert.False(manager.BuySuit((int)Gadget.Wings));
+		manager.AddDiamond(price + 5);
+		Assert.True(manager.BuySuit((int)Gadget.Wings));
+		Assert.Equal(5, g_SaveData.m_curPlayer.GetTokens());
+	}
+}
