@@ -491,7 +491,8 @@ namespace UnityEngine
 			var made = new List<Component>();
 			Transform root = CloneTree(srcGo.transform, null, map, made);
 			root.gameObject.name = srcGo.name + "(Clone)";
-			foreach (Component c in made) RemapFields(c, map);
+			var source = map.ToDictionary(kv => kv.Value, kv => kv.Key);
+			foreach (Component c in made) RemapFields((Component)source[c], c, map);
 			if (position.HasValue) { root.position = position.Value; root.rotation = rotation.Value; }
 			var newObjects = made.Select(c => c.gameObject).Distinct().ToList();
 			foreach (GameObject go in newObjects) Register(go);
@@ -526,18 +527,15 @@ namespace UnityEngine
 			return go.transform;
 		}
 
-		static void RemapFields(Component n, Dictionary<object, object> map)
+		static void RemapFields(Component src, Component n, Dictionary<object, object> map)
 		{
 			if (n is Transform) return;
-			Component src = (Component)map.First(kv => ReferenceEquals(kv.Value, n)).Key;
-			bool stub = n.GetType().Assembly == typeof(Engine).Assembly;
 			for (Type t = n.GetType(); t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
 				bool stubType = t.Assembly == typeof(Engine).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly && !stubType) continue;
-					if (!stubType && !Serialized(f)) continue;
+					if (f.IsInitOnly || !stubType && !Serialized(f)) continue;
 					f.SetValue(n, CopyValue(f.GetValue(src), map));
 				}
 			}
