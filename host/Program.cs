@@ -48,6 +48,17 @@ public static class Program
 			case "release":
 				Input.Release(Key(words[1]));
 				break;
+			case "touch":
+				Input.SetTouch(new Vector2(float.Parse(words[1]), float.Parse(words[2])),
+					words.Length > 3 ? (TouchPhase?)Enum.Parse<TouchPhase>(words[3], true) : null);
+				break;
+			case "untouch":
+				Input.EndTouch();
+				break;
+			case "type":
+				if (!TouchScreenKeyboard.Finish(words.Length > 1 ? string.Join(" ", words.Skip(1)) : ""))
+					System.Console.WriteLine("no keyboard is open");
+				break;
 			case "look":
 				Look();
 				break;
@@ -61,21 +72,32 @@ public static class Program
 				Engine.LoadSceneNow(int.Parse(words[1]));
 				break;
 			default:
-				System.Console.WriteLine("commands: frames N | send TYPE METHOD [ARG] | key NAME | hold NAME | release NAME | look | scene | load N | quit");
+				System.Console.WriteLine("commands: frames N | send TYPE METHOD [ARG] | key NAME | hold NAME | release NAME | touch X Y [PHASE] | untouch | type TEXT | look | scene | load N | quit");
 				break;
 		}
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
 
-	/// <summary>What a tapped button does (NGUI's UIButtonMessage): the message to the first active component of the type.</summary>
+	/// <summary>What a tapped button does (NGUI's UIButtonMessage): the message to the first active
+	/// component of the type. A GameObject parameter takes the scene's object named ARG, the tapped
+	/// button; another parameter takes ARG parsed to its type.</summary>
 	static void Send(string typeName, string method, string arg)
 	{
 		Type type = Engine.FindType(typeName);
 		Component target = type == null ? null : Object.FindObjectsOfType(type).Cast<Component>().FirstOrDefault();
 		if (target == null) { System.Console.WriteLine("no active " + typeName); return; }
-		if (arg == null) target.SendMessage(method);
-		else target.SendMessage(method, arg);
+		if (arg == null) { target.SendMessage(method); return; }
+		Type param = Engine.FindMethod(type, method)?.GetParameters().FirstOrDefault()?.ParameterType;
+		object value = arg;
+		if (param == typeof(GameObject))
+		{
+			value = Engine.Objects.OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault(o => o.name == arg);
+			if (value == null) { System.Console.WriteLine("no object named " + arg); return; }
+		}
+		else if (param != null && param.IsEnum) value = Enum.Parse(param, arg, true);
+		else if (param != null && param != typeof(string) && param != typeof(object)) value = Convert.ChangeType(arg, param, System.Globalization.CultureInfo.InvariantCulture);
+		target.SendMessage(method, value);
 	}
 
 	static void Look()

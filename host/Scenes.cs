@@ -2,6 +2,7 @@
 // root objects with their components, taken from the code's own clues (g_Globals' scene indexes,
 // the names compared with Application.loadedLevelName). Inspector fields that no scene file
 // fills get blank placeholders from the engine stand-in.
+using System.Linq;
 using UnityEngine;
 
 public static class Scenes
@@ -20,6 +21,7 @@ public static class Scenes
 	{
 		Engine.SceneNames = Names;
 		Engine.SceneBuilder = Build;
+		Resources.PrefabBuilder = Resource;
 		Engine.LoadSceneNow(0);
 	}
 
@@ -36,6 +38,7 @@ public static class Scenes
 		{
 			case 0:
 				Root("UI Root", typeof(UIManagerBoot));
+				Root("Localization", typeof(Localization)).GetComponent<Localization>().languages = new[] { Resources.Load<TextAsset>("Chinese") };
 				Root("SaveGame", typeof(SaveGame));
 				Root("SyncGame", typeof(SyncGame));
 				Root("ExternalSDKTools", typeof(ExternalSDKTools));
@@ -50,7 +53,9 @@ public static class Scenes
 				break;
 			case 1:
 				camera.AddComponent<AudioSource>();
-				Root("UI Root", typeof(UIManagerMain));
+				Transform menu = Root("UI Root", typeof(UIManagerMain)).transform;
+				Transform map = Node(menu, "Map", false);
+				for (int i = 1; i <= g_Globals.m_maxLevelsPerWorld; i++) Node(map, "ButtonLevel" + i.ToString("D2"));
 				Root("ScreenStart", typeof(ScreenStart));
 				Root("ScreenChallengeMap", typeof(ScreenChallengeMap));
 				Root("ChallengeList", typeof(ChallengeList));
@@ -84,5 +89,67 @@ public static class Scenes
 		camera.AddComponent(typeof(WaterSim));
 		var grid = (GridWorld)camera.AddComponent(world);
 		grid.m_userInterface = Root("UI Root", typeof(Camera), userInterface);
+
+		// the tile cubes: solid on the layer that the terrain masks test
+		grid.m_cubeStatic = Tile("CubeStatic");
+		grid.m_cubeEarth = Tile("CubeEarth");
+		grid.m_cubeStone = Tile("CubeStone");
+		grid.m_cubeBoulder = Tile("CubeBoulder");
+		grid.m_cubeCrate = Tile("CubeCrate");
+		grid.m_cubeCrystal = Tile("CubeCrystal");
+		grid.m_cubeSponge = Tile("CubeSponge");
+		grid.m_cubeIce = Tile("CubeIce");
+		grid.m_cubeIcePlayer = Tile("CubeIcePlayer");
+		grid.m_cubeFrozenWater = Tile("CubeFrozenWater");
+		grid.m_cubeDrum = Tile("CubeDrum");
+		grid.m_cubeDrain = Tile("CubeDrain");
+		grid.m_cubeBonus = Tile("CubeBonus");
+		grid.m_cubeSpikesUp = Tile("CubeSpikesUp");
+		grid.m_cubeSpikesDown = Tile("CubeSpikesDown");
+		grid.m_cubeTeleport = Tile("CubeTeleport", typeof(ControlTeleport));
+	}
+
+	const int LayerTerrain = 0, LayerPlayer = 10;
+
+	/// <summary>A named scene object under another, inactive where the code switches it on.</summary>
+	static Transform Node(Transform parent, string name, bool active = true, params System.Type[] components)
+	{
+		var go = new GameObject(name, components);
+		go.transform.SetParent(parent, false);
+		go.SetActive(active);
+		return go.transform;
+	}
+
+	static Transform Prefab(string name, int layer, params System.Type[] components)
+	{
+		return Engine.Prefab(name, layer, components).transform;
+	}
+
+	static Transform Child(Transform parent, string name, params System.Type[] components)
+	{
+		Transform child = Prefab(name, parent.gameObject.layer, components);
+		child.SetParent(parent, false);
+		return child;
+	}
+
+	static Transform Tile(string name, params System.Type[] components)
+	{
+		return Prefab(name, LayerTerrain, new[] { typeof(BoxCollider) }.Concat(components).ToArray());
+	}
+
+	/// <summary>The prefabs that the code loads from Resources, by path.</summary>
+	static GameObject Resource(string path)
+	{
+		Transform prefab = null;
+		if (path.StartsWith("Suits/Player"))
+		{
+			// each suit: the player's body, one unit tall, and the "Visual" child that its animations play on
+			prefab = Prefab(path.Substring("Suits/".Length), LayerPlayer, typeof(ControlPlayer), typeof(Rigidbody), typeof(CapsuleCollider));
+			prefab.GetComponent<CapsuleCollider>().height = 1f;
+			prefab.GetComponent<CapsuleCollider>().radius = 0.45f;
+			Child(prefab, "Visual", typeof(Animation));
+		}
+		else if (path == "Fly/GameScreenLogic") prefab = Prefab("GameScreenLogic", LayerTerrain, typeof(GameScreenLogic));
+		return prefab?.gameObject;
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for NGUI's Localization: the loaded language's texts by key, read from a "key = value" text file under Resources named after the language; a key with no text gives the key itself.
+// Stands in for NGUI's Localization: the loaded language's texts by key, read from a "key = value" text file of the `languages` list or under Resources named after the language; a key with no text gives the key itself. The selected language is kept in PlayerPrefs ("Language") and selected again at the next start.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,9 +6,11 @@ public class Localization : MonoBehaviour
 {
 	static Localization s_instance;
 
+	public string startingLanguage;
+	public TextAsset[] languages;
+
 	readonly Dictionary<string, string> m_texts = new Dictionary<string, string>();
 	string m_language;
-	int m_languageIndex;
 
 	/// <summary>The scene's Localization, or one made on first use that survives scene loads.</summary>
 	public static Localization instance
@@ -19,7 +21,6 @@ public class Localization : MonoBehaviour
 			if (s_instance == null)
 			{
 				var go = new GameObject("Localization");
-				Object.DontDestroyOnLoad(go);
 				s_instance = go.AddComponent<Localization>();
 			}
 			return s_instance;
@@ -28,9 +29,17 @@ public class Localization : MonoBehaviour
 
 	public static string Localize(string key) { return instance.Get(key); }
 
-	void Awake() { if (s_instance == null) s_instance = this; }
+	void Awake()
+	{
+		if (s_instance == null || s_instance == this)
+		{
+			s_instance = this;
+			DontDestroyOnLoad(gameObject);
+			if (m_language == null) currentLanguage = PlayerPrefs.GetString("Language", startingLanguage);
+		}
+	}
 
-	/// <summary>Setting it loads that language's file; with no file, every key stands for itself.</summary>
+	/// <summary>Setting it loads that language's file and keeps the choice.</summary>
 	public string currentLanguage
 	{
 		get { return m_language; }
@@ -39,14 +48,14 @@ public class Localization : MonoBehaviour
 			if (m_language == value) return;
 			m_language = value;
 			Load();
+			if (!string.IsNullOrEmpty(value)) PlayerPrefs.SetString("Language", value);
 		}
 	}
 
-	/// <summary>Index of the selected language in the game's language list; the texts are read again.</summary>
+	/// <summary>Selects the language at that index of the `languages` list.</summary>
 	public void SetLanguages(int index)
 	{
-		m_languageIndex = index;
-		Load();
+		if (languages != null && index >= 0 && index < languages.Length && languages[index] != null) currentLanguage = languages[index].name;
 	}
 
 	public string Get(string key)
@@ -60,7 +69,9 @@ public class Localization : MonoBehaviour
 	{
 		m_texts.Clear();
 		if (string.IsNullOrEmpty(m_language)) return;
-		var asset = Resources.Load(m_language, typeof(TextAsset)) as TextAsset;
+		TextAsset asset = null;
+		if (languages != null) foreach (TextAsset a in languages) if (a != null && a.name == m_language) asset = a;
+		if (asset == null) asset = Resources.Load(m_language, typeof(TextAsset)) as TextAsset;
 		if (asset == null) return;
 		foreach (string raw in asset.text.Split('\n'))
 		{

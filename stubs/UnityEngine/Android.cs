@@ -2,6 +2,7 @@
 // here: every call is logged on one line and answers the empty value of its type ("" for a
 // string, 0, false, an empty object for an object); calls without an answer do nothing. So the
 // activity's `pay` never reports a purchase: the billing stand-in leaves every item unpaid.
+// `checkNetwork` answers 1, the network is there: every web request reaches the local server.
 // UnityException, the error a failed Java call throws in Unity, is here too (ExternalSDKTools
 // catches it); nothing here throws it.
 using System;
@@ -25,6 +26,7 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args)
 		{
 			Log(methodName, args);
+			if (methodName == "checkNetwork" && typeof(T) == typeof(int)) return (T)(object)1;
 			return Empty<T>(m_className + "." + methodName);
 		}
 

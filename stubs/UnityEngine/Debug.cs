@@ -1,11 +1,14 @@
-// Stand-in for Unity's Debug: each message is one line on standard output.
+// Stand-in for Unity's Debug: each message is one line on standard output. isDebugBuild is a
+// setting (GAME_DEBUG_BUILD=1 stands for a development build), off as in the release build.
 using System;
 
 namespace UnityEngine
 {
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
+		/// <summary>The environment variable that makes the run a development build when it is 1.</summary>
+		public const string DebugBuildSetting = "GAME_DEBUG_BUILD";
+		public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable(DebugBuildSetting) == "1"; } }
 		static void Write(string level, object message)
 		{
 			string text = (message == null ? "Null" : message.ToString()).Replace("\r", "").Replace("\n", " | ");

@@ -471,6 +471,20 @@ namespace UnityEngine
 			return go.transform;
 		}
 
+		/// <summary>A prefab of the host's scene table: an asset outside the scene that carries exactly
+		/// these components on this layer; its inspector fields get blank placeholders.</summary>
+		public static GameObject Prefab(string name, int layer, params Type[] components)
+		{
+			s_creatingAsset = true;
+			try
+			{
+				var go = new GameObject(name, components) { layer = layer };
+				foreach (Component c in go.m_components.ToList()) FillFields(c);
+				return go;
+			}
+			finally { s_creatingAsset = false; }
+		}
+
 		/// <summary>A blank prefab, as Resources.Load gives for content that is not written.</summary>
 		internal static GameObject BlankAsset(string name)
 		{

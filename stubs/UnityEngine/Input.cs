@@ -20,7 +20,34 @@ namespace UnityEngine
 		public static void Press(KeyCode key) { if (s_held.Add(key)) s_down.Add(key); }
 		public static void Release(KeyCode key) { if (s_held.Remove(key)) s_up.Add(key); }
 		public static void SetMouseButton(int button, bool down) { if (down) s_buttons.Add(button); else s_buttons.Remove(button); }
-		internal static void EndFrame() { s_down.Clear(); s_up.Clear(); }
+		/// <summary>A finger at a pixel of the screen: Began when it lands, Moved when it moves, or the phase given.</summary>
+		public static void SetTouch(Vector2 position, TouchPhase? phase = null)
+		{
+			TouchPhase p = phase ?? (touches.Length == 0 || touches[0].phase == TouchPhase.Ended ? TouchPhase.Began : TouchPhase.Moved);
+			Vector2 delta = touches.Length == 0 || p == TouchPhase.Began ? Vector2.zero : position - touches[0].position;
+			touches = new[] { new Touch { fingerId = 0, position = position, deltaPosition = delta, tapCount = 1, phase = p } };
+		}
+		/// <summary>The finger leaves the screen: Ended for one frame.</summary>
+		public static void EndTouch()
+		{
+			if (touches.Length == 0) return;
+			Touch t = touches[0];
+			t.phase = TouchPhase.Ended;
+			t.deltaPosition = Vector2.zero;
+			touches = new[] { t };
+		}
+		internal static void EndFrame()
+		{
+			s_down.Clear(); s_up.Clear();
+			// a finger that stays is Stationary the next frame; an ended one is gone
+			if (touches.Length == 0) return;
+			Touch t = touches[0];
+			if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) { touches = new Touch[0]; return; }
+			t.phase = TouchPhase.Stationary;
+			t.deltaPosition = Vector2.zero;
+			t.deltaTime = Time.deltaTime;
+			touches = new[] { t };
+		}
 		internal static void Reset() { s_held.Clear(); EndFrame(); s_buttons.Clear(); touches = new Touch[0]; }
 
 		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }

@@ -46,7 +46,13 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
 
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindAll(type).ToArray(); }
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			var found = Engine.FindAll(type).ToList();
+			var array = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(array);
+			return array;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindAll(typeof(T)).Cast<T>().ToArray(); }
 		public static Object FindObjectOfType(Type type) { return Engine.FindAll(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }

@@ -1,6 +1,9 @@
 // Stand-in for Unity's physics, kept plain: a Rigidbody turns gravity and forces into velocity
-// and position at each FixedUpdate; raycasts and overlaps test colliders' bounds; trigger and
-// collision messages are sent when two bounds begin or stop overlapping. No collision response.
+// and position at each FixedUpdate; a non-kinematic body's collider is pushed back out of the
+// non-trigger colliders that it moves into, along the shallowest axis, and its velocity on that
+// axis stops; raycasts and overlaps test colliders' bounds, and a ray ignores a collider that
+// holds its origin; trigger and collision messages are sent when two bounds begin or stop
+// overlapping.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,7 +47,6 @@ namespace UnityEngine
 
 		internal void Integrate(float dt)
 		{
-			if (isKinematic) return;
 			if (useGravity) velocity += Physics.gravity * dt;
 			if (drag > 0f) velocity *= Math.Max(0f, 1f - drag * dt);
 			Vector3 v = velocity;
@@ -52,7 +54,6 @@ namespace UnityEngine
 			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
 			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
 			velocity = v;
-			transform.position += v * dt;
 		}
 	}
 
@@ -87,7 +88,7 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
 		{
 			hitInfo = default(RaycastHit);
-			if (!bounds.IntersectRay(ray, out float d) || d > distance) return false;
+			if (bounds.Contains(ray.origin) || !bounds.IntersectRay(ray, out float d) || d > distance) return false;
 			hitInfo = new RaycastHit { collider = this, distance = d, point = ray.GetPoint(d), normal = -ray.direction };
 			return true;
 		}
@@ -192,7 +193,18 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			var colliders = Object.FindObjectsOfType<Collider>().Where(c => c.Live).ToList();
-			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>()) rb.Integrate(dt);
+			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
+			{
+				if (rb.isKinematic) continue;
+				rb.Integrate(dt);
+				// in steps of at most a quarter unit, so that a fast body does not pass through a tile
+				int steps = Math.Max(1, (int)Math.Ceiling(rb.velocity.magnitude * dt / 0.25f));
+				for (int i = 0; i < steps; i++)
+				{
+					rb.transform.position += rb.velocity * (dt / steps);
+					PushOut(rb, colliders);
+				}
+			}
 			var now = new HashSet<(Collider, Collider)>();
 			var moving = colliders.Where(c => c.attachedRigidbody != null).ToList();
 			foreach (Collider a in moving)
@@ -208,6 +220,42 @@ namespace UnityEngine
 				if (!now.Contains(pair) && pair.Item1 != null && pair.Item2 != null && pair.Item1.gameObject.activeInHierarchy && pair.Item2.gameObject.activeInHierarchy)
 					Notify(pair, "Exit");
 			s_touching = now;
+		}
+
+		/// <summary>Pushes a moving body out of the solid colliders it overlaps, the largest overlap first.</summary>
+		static void PushOut(Rigidbody rb, List<Collider> colliders)
+		{
+			if (!rb.detectCollisions) return;
+			foreach (Collider own in colliders.Where(c => !c.isTrigger && c.attachedRigidbody == rb))
+			{
+				var others = colliders.Where(c => !c.isTrigger && c.attachedRigidbody != rb && !s_ignored.Contains((own, c)))
+					.OrderByDescending(c => Overlap(own.bounds, c.bounds, out int a, out float d)).ToList();
+				foreach (Collider other in others)
+				{
+					if (Overlap(own.bounds, other.bounds, out int axis, out float depth) <= 0f) continue;
+					Vector3 push = Vector3.zero, v = rb.velocity;
+					push[axis] = depth;
+					v[axis] = 0f;
+					rb.transform.position += push;
+					rb.velocity = v;
+				}
+			}
+		}
+
+		/// <summary>The overlap's volume, and the shallowest axis with the signed depth that separates a from b.</summary>
+		static float Overlap(Bounds a, Bounds b, out int axis, out float depth)
+		{
+			axis = 0; depth = 0f;
+			float volume = 1f, best = float.PositiveInfinity;
+			for (int i = 0; i < 3; i++)
+			{
+				float up = b.max[i] - a.min[i], down = a.max[i] - b.min[i];
+				float o = Math.Min(up, down);
+				if (o <= 1e-4f) return 0f;
+				volume *= o;
+				if (o < best) { best = o; axis = i; depth = up < down ? up : -down; }
+			}
+			return volume;
 		}
 
 		static void Notify((Collider a, Collider b) p, string phase)

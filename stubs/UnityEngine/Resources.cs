@@ -1,6 +1,7 @@
 // Stand-in for Unity's Resources: text files under the build's Resources/ folder (copied from
-// src/Resources/) are found by their path without extension; anything else is a blank
-// placeholder, as no asset of the game's art is written.
+// src/Resources/) are found by their path without extension; the prefabs that the code loads
+// come from the host's scene table; anything else is blank, as no asset of the game's art is
+// written: an untyped load of it gives a blank texture.
 using System;
 using System.IO;
 using System.Linq;
@@ -10,6 +11,10 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
+		/// <summary>The prefab at a path, or null: set by the host, which holds the scene table.</summary>
+		public static Func<string, GameObject> PrefabBuilder;
+
+		static GameObject Prefab(string path) { return PrefabBuilder?.Invoke(path); }
 
 		static string TextFile(string path)
 		{
@@ -23,19 +28,19 @@ namespace UnityEngine
 		{
 			string file = TextFile(path);
 			if (file != null) return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
-			return Engine.BlankAsset(Path.GetFileName(path));
+			return (Object)Prefab(path) ?? new Texture2D(1, 1) { name = Path.GetFileName(path) };
 		}
 
 		public static Object Load(string path, Type type)
 		{
-			if (type == typeof(TextAsset) || type == typeof(Object))
+			if (type == typeof(Object)) return Load(path);
+			if (type == typeof(TextAsset))
 			{
 				string file = TextFile(path);
-				if (file != null) return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
-				return type == typeof(TextAsset) ? null : Engine.BlankAsset(Path.GetFileName(path));
+				return file == null ? null : new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
 			}
-			if (type == typeof(GameObject)) return Engine.BlankAsset(Path.GetFileName(path));
-			if (typeof(Component).IsAssignableFrom(type)) return Engine.BlankAsset(Path.GetFileName(path)).GetComponent(type);
+			if (type == typeof(GameObject)) return Prefab(path) ?? Engine.BlankAsset(Path.GetFileName(path));
+			if (typeof(Component).IsAssignableFrom(type)) return (Prefab(path) ?? Engine.BlankAsset(Path.GetFileName(path))).GetComponent(type);
 			var o = (Object)Activator.CreateInstance(type, true);
 			o.name = Path.GetFileName(path);
 			return o;

@@ -3,21 +3,45 @@ using Xunit;
 
 public class LevelTests
 {
-	[Fact]
-	public void TheWorldSceneBuildsTheSelectedLevelAndSpawnsThePlayer()
+	static GridWorld LoadWorld1()
 	{
 		Player.Start();
 		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu));
-
 		Engine.LoadSceneNow(g_Globals.m_sceneGameBase);
 		Engine.Frame();
+		return Camera.main.GetComponent<GridWorld>();
+	}
 
-		GridWorld world = Camera.main.GetComponent<GridWorld>();
+	[Fact]
+	public void TheWorldSceneBuildsTheSelectedLevelAndSpawnsThePlayer()
+	{
+		GridWorld world = LoadWorld1();
+
 		Assert.Equal(20, world.m_gridW);
 		Assert.Equal(12, world.m_gridH);
 		Assert.Equal(3, GridWorld.m_starsTotal);
 		Assert.Equal(1, GridWorld.m_keysTotal);
 		Assert.NotNull(world.m_playerInstance);
 		Assert.NotNull(world.GetTile(new GridPos(0, 11)));
+	}
+
+	[Fact]
+	public void ThePlayerStandsOnTheGroundAndWalksRightWhileTheKeyIsHeld()
+	{
+		GridWorld world = LoadWorld1();
+		Player.RunUntil(() => false, 120);
+		ControlPlayer player = world.m_playerInstance;
+		Vector3 standing = player.transform.position;
+		Player.RunUntil(() => false, 30);
+
+		Assert.True(player.m_onGround);
+		Assert.Equal(standing, player.transform.position);
+
+		Input.Press(KeyCode.RightArrow);
+		Player.RunUntil(() => false, 30);
+		Input.Release(KeyCode.RightArrow);
+
+		Assert.True(player.transform.position.x > standing.x + 0.5f);
+		Assert.Equal(standing.y, player.transform.position.y, 2);
 	}
 }
