@@ -22,6 +22,7 @@ public static class Scenes
 		Engine.SceneNames = Names;
 		Engine.SceneBuilder = Build;
 		Resources.PrefabBuilder = Resource;
+		Physics.IgnoreLayerCollision(LayerPlayer, LayerBonus);
 		Engine.LoadSceneNow(0);
 	}
 
@@ -53,10 +54,7 @@ public static class Scenes
 				break;
 			case 1:
 				camera.AddComponent<AudioSource>();
-				Transform menu = Root("UI Root", typeof(UIManagerMain)).transform;
-				Transform map = Node(menu, "Map", false);
-				for (int i = 1; i <= g_Globals.m_maxLevelsPerWorld; i++) Node(map, "ButtonLevel" + i.ToString("D2"));
-				Root("ScreenStart", typeof(ScreenStart));
+				Menu(Root("UI Root", typeof(UIManagerMain)).transform);
 				Root("ScreenChallengeMap", typeof(ScreenChallengeMap));
 				Root("ChallengeList", typeof(ChallengeList));
 				Root("ScreenSuitsManager", typeof(ScreenSuitsManager));
@@ -64,10 +62,10 @@ public static class Scenes
 				break;
 			case 10:
 				camera.AddComponent<SoundMan>();
-				Root("UI Root", typeof(Camera), typeof(UIManagerTutorials));
+				Dialogs(Root("UI Root", typeof(Camera), typeof(UIManagerTutorials)).transform);
 				break;
 			case 11:
-				Root("UI Root", typeof(Camera), typeof(UIManagerAlbum));
+				Dialogs(Root("UI Root", typeof(Camera), typeof(UIManagerAlbum)).transform);
 				break;
 			case 20:
 				Level(camera, typeof(GridWorldBonusLevel), typeof(UIManagerInGame));
@@ -82,6 +80,103 @@ public static class Scenes
 		}
 	}
 
+	/// <summary>The main menu's screens, each under the panel named after its GameState.</summary>
+	static void Menu(Transform menu)
+	{
+		Dialogs(menu);
+		Node(menu, "Start", false, typeof(ScreenStart));
+
+		Transform map = Node(menu, "Map", false);
+		for (int w = 1; w <= g_Globals.m_maxWorlds; w++) Node(map, "ButtonWorld" + w.ToString("D2"));
+		for (int l = 1; l <= g_Globals.m_maxLevelsPerWorld; l++)
+		{
+			Transform button = Node(map, "ButtonLevel" + l.ToString("D2"));
+			Node(button, "Locked");
+			Transform open = Node(button, "Unlocked");
+			Node(open, "LabelStars", true, typeof(UILabel));
+			Node(open, "LabelScore", true, typeof(UILabel));
+		}
+
+		// the suit choice: a scrolled grid with one picture "x_N" per suit, and the start button
+		var suits = Node(menu, "ChooseSuit", false, typeof(SuitChoosePanel)).GetComponent<SuitChoosePanel>();
+		Transform grid = Node(Node(suits.transform, "Suits", true, typeof(UIDraggablePanel)), "Grid", true, typeof(UIGrid), typeof(UICenterOnChild));
+		suits.m_challengeMapTextureGrid = grid.GetComponent<UIGrid>();
+		suits.m_challengeMapTextureCenter = grid.GetComponent<UICenterOnChild>();
+		suits.textures = Enumerable.Range(0, g_Globals.m_maxSuits).Select(i => Node(grid, "x_" + i, true, typeof(UITexture)).GetComponent<UITexture>()).ToArray();
+		suits.upTextures = Textures(g_Globals.m_maxSuits);
+		suits.normalTextures = Textures(g_Globals.m_maxSuits);
+		suits.upIcons = Textures(g_Globals.m_maxSuits);
+		suits.normalIcons = Textures(g_Globals.m_maxSuits);
+		Transform start = Node(suits.transform, "ButtonStart", true, typeof(BoxCollider));
+		Node(start, "Label", true, typeof(UILabel));
+		Node(start, "Background", true, typeof(UISprite));
+		suits.startGameBtn = start.gameObject;
+	}
+
+	/// <summary>The dialogs and bars that every screen's UIManager shows by name.</summary>
+	static void Dialogs(Transform ui)
+	{
+		Transform bar = Node(ui, "AchievementBar", false);
+		foreach (string label in new[] { "TextName", "TextDescription", "Index" }) Node(bar, label, true, typeof(UILabel));
+		Node(bar, "Sound", true, typeof(AudioSource));
+		Transform refill = Node(ui, "DialogRefillLives", false);
+		Node(refill, "LabelCount", true, typeof(UILabel));
+		Node(refill, "FreeLifeButton");
+		Node(refill, "PopupBackground");
+		Transform error = Node(ui, "DialogError", false);
+		Node(error, "LabelTitle", true, typeof(UILabel));
+		Node(error, "LabelText", true, typeof(UILabel));
+		foreach (string panel in new[] { "DialogBuyTokens", "NotificationBarXP", "LivesBar", "ConnectingOverlay" }) Node(ui, panel, false);
+	}
+
+	/// <summary>The in-game UI: its screens, HUD and the arrays that it indexes, sized for the most hearts (3) and the stars of a level (3).</summary>
+	static void InGameUI(UIManagerHUD hud)
+	{
+		Transform ui = hud.transform;
+		Dialogs(ui);
+		hud.m_suitIcons = Textures(g_Globals.m_maxSuits);
+		Node(Node(ui, "InGameHUD", false), "CircleSmall_dock");
+		foreach (string panel in new[] { "InGameButtons", "InGameHUD_Stars", "InGameHUD_Boss", "InGameTitle", "Settings", "ScreenLevelRankings", "ScreenLevelBonus", "InGameTutorial01", "InGameTutorial02", "InGameTutorial03" })
+			Node(ui, panel, false);
+		Transform pause = Node(ui, "InGamePause", false);
+		Node(pause, "CheckboxSFX", true, typeof(UICheckbox));
+		Node(pause, "CheckboxMusic", true, typeof(UICheckbox));
+		Node(pause, "ButtonRestart", true, typeof(UIButton), typeof(BoxCollider));
+		Transform continueScreen = Node(ui, "ScreenContinue", false);
+		Node(Node(continueScreen, "ButtonContinue"), "LabelPrize2", true, typeof(UILabel));
+		foreach (string child in new[] { "ButtonRecommend", "FreeResurrection", "PopupBackground" }) Node(continueScreen, child);
+		Transform cleared = Node(ui, "ScreenLevelCleared", false);
+
+		hud.m_lifePoints = Enumerable.Range(0, 3).Select(i => Node(Node(ui, "LifePoint" + i), "On", true, typeof(TweenAlpha)).parent).ToArray();
+		hud.m_keys = new[] { Node(ui, "Key", true, typeof(UISprite)).GetComponent<UISprite>() };
+		var energy = Node(cleared, "EnergyScore", true, typeof(EnergyScore)).GetComponent<EnergyScore>();
+		energy.m_energy = Enumerable.Range(0, 3).Select(i => Node(energy.transform, "Energy" + i)).ToArray();
+		energy.m_particles = energy.m_energy.Select(e => Node(e, "Particles", true, typeof(ParticleSystem)).GetComponent<ParticleSystem>()).ToArray();
+		hud.m_energyScore = energy;
+		var inGame = hud as UIManagerInGame;
+		if (inGame == null) return;
+		inGame.m_stars = Enumerable.Range(0, 3).Select(i => Star(Node(ui, "Star" + i))).ToArray();
+		inGame.m_endOfLevelStars = Enumerable.Range(0, 3).Select(i => Star(Node(cleared, "Star" + i))).ToArray();
+		inGame.m_recommendLabel = Node(Node(cleared, "Recommend"), "LabelRecommend", true, typeof(UILabel)).GetComponent<UILabel>();
+		Transform sticker = Node(cleared, "StickerCheck");
+		Node(sticker, "Yes");
+		Node(sticker, "No");
+		inGame.m_endOfLevelStickerCheck = sticker;
+	}
+
+	/// <summary>A star of the HUD or of the results: a checkbox with its "On" and "Background" sprites.</summary>
+	static UICheckbox Star(Transform star)
+	{
+		Node(star, "On", true, typeof(UISprite));
+		Node(star, "Background", true, typeof(UISprite));
+		return star.gameObject.AddComponent<UICheckbox>();
+	}
+
+	static Texture2D[] Textures(int count)
+	{
+		return Enumerable.Range(0, count).Select(i => new Texture2D(1, 1)).ToArray();
+	}
+
 	/// <summary>A level scene: the main camera carries the level engine, its sound and water; the UI root its in-game UI.</summary>
 	static void Level(GameObject camera, System.Type world, System.Type userInterface)
 	{
@@ -89,6 +184,7 @@ public static class Scenes
 		camera.AddComponent(typeof(WaterSim));
 		var grid = (GridWorld)camera.AddComponent(world);
 		grid.m_userInterface = Root("UI Root", typeof(Camera), userInterface);
+		InGameUI(grid.m_userInterface.GetComponent<UIManagerHUD>());
 
 		// the tile cubes: solid on the layer that the terrain masks test
 		grid.m_cubeStatic = Tile("CubeStatic");
@@ -107,9 +203,46 @@ public static class Scenes
 		grid.m_cubeSpikesUp = Tile("CubeSpikesUp");
 		grid.m_cubeSpikesDown = Tile("CubeSpikesDown");
 		grid.m_cubeTeleport = Tile("CubeTeleport", typeof(ControlTeleport));
+
+		// the entities: each its Control class, with the body and collider that it uses
+		grid.m_bonusGem = Pickup("BonusGem", typeof(ControlBonusGem), typeof(Rigidbody), typeof(SphereCollider));
+		grid.m_bonusStar = Pickup("BonusStar", typeof(ControlBonusStar), typeof(Rigidbody), typeof(SphereCollider));
+		grid.m_bonusStarGolden = Pickup("BonusStarGolden", typeof(ControlBonusStar), typeof(Rigidbody), typeof(SphereCollider));
+		grid.m_bonusStarGolden.GetComponent<ControlBonusStar>().m_isGolden = true;
+		// a star's points, as many as the saw gives
+		grid.m_bonusStar.GetComponent<ControlBonusStar>().m_givePoints = grid.m_bonusStarGolden.GetComponent<ControlBonusStar>().m_givePoints = 500;
+		grid.m_bonusKey = Pickup("BonusKey", typeof(ControlBonusKey), typeof(Rigidbody), typeof(SphereCollider));
+		grid.m_bonusStamps = Pickup("BonusStamps", typeof(ControlBonusStamps), typeof(Rigidbody), typeof(SphereCollider));
+		grid.m_bonusChest = Pickup("BonusChest", typeof(ControlBonusChest));
+		grid.m_bonusFlower = Pickup("BonusFlower", typeof(ControlBonusFlower));
+		grid.m_bonusToken = Pickup("BonusToken", typeof(ControlBonusToken));
+		grid.m_checkpoint = Prefab("Checkpoint", LayerBonus, typeof(ControlCheckpoint));
+		grid.m_checkpoint.GetComponent<ControlCheckpoint>().m_visual = Child(grid.m_checkpoint, "Visual", typeof(Animation));
+		grid.m_enemy = Prefab("Enemy", LayerEnemy, typeof(ControlEnemy), typeof(Rigidbody), typeof(SphereCollider));
+		Child(grid.m_enemy, "Visual", typeof(Animation));
+		grid.m_plat = Prefab("Plat", LayerPlat, typeof(ControlPlat), typeof(Rigidbody), typeof(BoxCollider));
+		grid.m_cloud = Prefab("Cloud", LayerCloud, typeof(ControlCloud), typeof(Rigidbody), typeof(BoxCollider));
+		grid.m_trapSaw = Prefab("TrapSaw", LayerEnemy, typeof(ControlTrapSaw), typeof(SphereCollider));
+		grid.m_sarcophagus = Prefab("Sarcophagus", LayerEnemy, typeof(ControlSarcophagus), typeof(BoxCollider));
+		var sarcophagus = grid.m_sarcophagus.GetComponent<ControlSarcophagus>();
+		sarcophagus.m_mummy = Child(grid.m_sarcophagus, "Mummy", typeof(ControlEnemy), typeof(Rigidbody), typeof(SphereCollider)).GetComponent<ControlEnemy>();
+		sarcophagus.m_prefab = Child(grid.m_sarcophagus, "Parts");
+		Child(sarcophagus.m_prefab, "Enemy_MangoMummy_SarcFront", typeof(BoxCollider), typeof(AnimDeath));
+		Child(sarcophagus.m_prefab, "Enemy_MangoMummy_SarcBack", typeof(AnimDeath));
+		Child(sarcophagus.m_prefab, "Particle_DustSarcophagus", typeof(ParticleSystem));
 	}
 
-	const int LayerTerrain = 0, LayerPlayer = 10;
+	/// <summary>A pick-up on the bonus layer, which the player passes through, with its "Visual" child.</summary>
+	static Transform Pickup(string name, params System.Type[] components)
+	{
+		Transform pickup = Prefab(name, LayerBonus, components);
+		Child(pickup, "Visual", typeof(Animation));
+		return pickup;
+	}
+
+	// the layers that the code's masks test: terrain 0, 21 and 22 (the player's ground rays), enemies 8, the player 10;
+	// pick-ups lie on a layer of their own that does not collide with the player
+	const int LayerTerrain = 0, LayerEnemy = 8, LayerPlayer = 10, LayerBonus = 14, LayerPlat = 21, LayerCloud = 22;
 
 	/// <summary>A named scene object under another, inactive where the code switches it on.</summary>
 	static Transform Node(Transform parent, string name, bool active = true, params System.Type[] components)
@@ -143,10 +276,9 @@ public static class Scenes
 		Transform prefab = null;
 		if (path.StartsWith("Suits/Player"))
 		{
-			// each suit: the player's body, one unit tall, and the "Visual" child that its animations play on
-			prefab = Prefab(path.Substring("Suits/".Length), LayerPlayer, typeof(ControlPlayer), typeof(Rigidbody), typeof(CapsuleCollider));
-			prefab.GetComponent<CapsuleCollider>().height = 1f;
-			prefab.GetComponent<CapsuleCollider>().radius = 0.45f;
+			// each suit: the player's body, a ball of its hit radius (0.45, as the spike tests expect), and the "Visual" child that its animations play on
+			prefab = Prefab(path.Substring("Suits/".Length), LayerPlayer, typeof(ControlPlayer), typeof(Rigidbody), typeof(SphereCollider));
+			prefab.GetComponent<SphereCollider>().radius = prefab.GetComponent<ControlPlayer>().m_damageHitRadius;
 			Child(prefab, "Visual", typeof(Animation));
 		}
 		else if (path == "Fly/GameScreenLogic") prefab = Prefab("GameScreenLogic", LayerTerrain, typeof(GameScreenLogic));

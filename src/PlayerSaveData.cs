@@ -168,6 +168,9 @@ public class PlayerSaveData : BaseSaveData
         {
             m_levels[l] = new LevelSaveData();
         }
+        // A new player starts with the first world and its first level open.
+        m_worlds[0].SetOld(true);
+        m_levels[0].SetOld(true);
 
         m_facebook = new FacebookSaveData();
         m_friends = new List<string>();

@@ -142,6 +142,43 @@ public class UIManagerMain : UIManager
 			SetVisibility(m_state.ToString(), true);
 	}
 
+	public void ButtonPlay()
+	{
+		EnterGameState(GameState.Map);
+	}
+
+	public void ButtonMapBack()
+	{
+		EnterGameState(GameState.Start);
+	}
+
+	/// <summary>
+	/// World buttons are named "ButtonWorld" and the world number, as "ButtonWorld02".
+	/// </summary>
+	public void ButtonWorld(GameObject sender)
+	{
+		g_AllWorlds.SetSelWorldNum(int.Parse(sender.name.Substring("ButtonWorld".Length)));
+		RefreshMapLevels();
+	}
+
+	/// <summary>
+	/// Each level button of the selected world shows the level locked, or open with its stars and
+	/// high score. A level's save slot is its index in the story.
+	/// </summary>
+	void RefreshMapLevels()
+	{
+		for (int l = 1; l <= g_Globals.m_maxLevelsPerWorld; l++)
+		{
+			Transform button = FindTransform("ButtonLevel" + l.ToString("D2"), transform);
+			LevelSaveData level = g_SaveData.m_curPlayer.GetLevel((g_AllWorlds.GetSelWorldNum() - 1) * g_Globals.m_maxLevelsPerWorld + l - 1);
+			NGUITools.SetActive(FindTransform("Locked", button).gameObject, !level.IsUnlocked());
+			Transform open = FindTransform("Unlocked", button);
+			NGUITools.SetActive(open.gameObject, level.IsUnlocked());
+			FindTransform("LabelStars", open).GetComponent<UILabel>().text = level.GetStarsCount().ToString();
+			FindTransform("LabelScore", open).GetComponent<UILabel>().text = g_Misc.PointsToString(level.GetHighScore());
+		}
+	}
+
 	/// <summary>
 	/// Level buttons are named "ButtonLevel" and the level number of the selected world, as
 	/// "ButtonLevel03". An unlocked level goes on to the suit choice.
@@ -157,6 +194,25 @@ public class UIManagerMain : UIManager
 
 		g_AllLevels.SetGameMode(GameMode.Story);
 		EnterGameState(GameState.ChooseSuit);
+	}
+
+	/// <summary>
+	/// The suit chosen in SuitChoosePanel plays the selected level in its world's scene; with no
+	/// life left the refill dialog opens instead.
+	/// </summary>
+	public void ButtonStartLevel()
+	{
+		g_Globals.m_lastGadgetSelected = SuitChoosePanel.suitIndex;
+		g_Globals.m_gadget = (Gadget)SuitChoosePanel.suitIndex;
+		if (g_SaveData.m_game.GetLives() < 1)
+		{
+			ButtonMapRefillLives();
+			return;
+		}
+
+		g_AllLevels.SetGameMode(GameMode.Story);
+		GridWorld.ResetGameCounters();
+		Application.LoadLevel(g_Globals.m_sceneGameBase + g_AllWorlds.GetSelWorldNum() - 1);
 	}
 
 	/// <summary>

@@ -36,19 +36,14 @@ public static class g_AllLevels
 		}
 		m_allLevelsLoaded = false;
 
-		List<LevelData> levels = new List<LevelData>();
+		m_levels = new LevelData[g_Globals.m_maxLevels];
 		for (int w = 1; w <= g_Globals.m_maxWorlds; w++)
 		{
 			for (int l = 1; l <= g_Globals.m_maxLevelsPerWorld; l++)
 			{
-				LevelData level = LoadLevel("Levels/W" + w + "L" + l, w, l);
-				if (level != null)
-				{
-					levels.Add(level);
-				}
+				m_levels[(w - 1) * g_Globals.m_maxLevelsPerWorld + l - 1] = LoadLevel("Levels/W" + w + "L" + l, w, l);
 			}
 		}
-		m_levels = levels.ToArray();
 		m_numLevels = m_levels.Length;
 
 		m_bonusLevel = LoadLevel("Levels/Bonus", 0, 0);

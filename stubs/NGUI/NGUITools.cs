@@ -4,17 +4,20 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	/// <summary>On activates the object and every object below it; off deactivates the object alone.</summary>
+	/// <summary>Switches the object; switched on, its children come on too where none of them is on
+	/// (a panel shown again keeps the children that the code switched off inside it).</summary>
 	public static void SetActive(GameObject go, bool state)
 	{
 		if (go == null) return;
-		if (state)
-		{
-			foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
-				if (t != go.transform) t.gameObject.SetActive(true);
-			go.SetActive(true);
-		}
+		if (state) Activate(go.transform);
 		else go.SetActive(false);
+	}
+
+	static void Activate(Transform t)
+	{
+		t.gameObject.SetActive(true);
+		foreach (Transform child in t) if (child.gameObject.activeSelf) return;
+		foreach (Transform child in t) Activate(child);
 	}
 
 	public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }

@@ -150,6 +150,17 @@ namespace UnityEngine
 			return Object.FindObjectsOfType<Collider>().Where(c => c.Live && (layerMask & (1 << c.gameObject.layer)) != 0);
 		}
 
+		static readonly HashSet<(int, int)> s_ignoredLayers = new HashSet<(int, int)>();
+
+		/// <summary>The layer collision matrix of the project's settings: bodies on these two layers pass through each other.</summary>
+		public static void IgnoreLayerCollision(int a, int b, bool ignore = true)
+		{
+			if (ignore) { s_ignoredLayers.Add((a, b)); s_ignoredLayers.Add((b, a)); }
+			else { s_ignoredLayers.Remove((a, b)); s_ignoredLayers.Remove((b, a)); }
+		}
+		public static bool GetIgnoreLayerCollision(int a, int b) { return s_ignoredLayers.Contains((a, b)); }
+		static bool Ignored(Collider a, Collider b) { return s_ignored.Contains((a, b)) || s_ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)); }
+
 		public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }
 		public static void IgnoreCollision(Collider a, Collider b, bool ignore)
 		{
@@ -210,7 +221,7 @@ namespace UnityEngine
 			foreach (Collider a in moving)
 				foreach (Collider b in colliders)
 				{
-					if (a == b || a.attachedRigidbody == b.attachedRigidbody || s_ignored.Contains((a, b))) continue;
+					if (a == b || a.attachedRigidbody == b.attachedRigidbody || Ignored(a, b)) continue;
 					var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
 					if (now.Contains(pair) || !a.bounds.Intersects(b.bounds)) continue;
 					now.Add(pair);
@@ -228,7 +239,7 @@ namespace UnityEngine
 			if (!rb.detectCollisions) return;
 			foreach (Collider own in colliders.Where(c => !c.isTrigger && c.attachedRigidbody == rb))
 			{
-				var others = colliders.Where(c => !c.isTrigger && c.attachedRigidbody != rb && !s_ignored.Contains((own, c)))
+				var others = colliders.Where(c => !c.isTrigger && c.attachedRigidbody != rb && !Ignored(own, c))
 					.OrderByDescending(c => Overlap(own.bounds, c.bounds, out int a, out float d)).ToList();
 				foreach (Collider other in others)
 				{

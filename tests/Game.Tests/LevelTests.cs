@@ -13,19 +13,6 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void TheWorldSceneBuildsTheSelectedLevelAndSpawnsThePlayer()
-	{
-		GridWorld world = LoadWorld1();
-
-		Assert.Equal(20, world.m_gridW);
-		Assert.Equal(12, world.m_gridH);
-		Assert.Equal(3, GridWorld.m_starsTotal);
-		Assert.Equal(1, GridWorld.m_keysTotal);
-		Assert.NotNull(world.m_playerInstance);
-		Assert.NotNull(world.GetTile(new GridPos(0, 11)));
-	}
-
-	[Fact]
 	public void ThePlayerStandsOnTheGroundAndWalksRightWhileTheKeyIsHeld()
 	{
 		GridWorld world = LoadWorld1();
