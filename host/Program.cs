@@ -1,7 +1,9 @@
 // The start: plays the engine's part. It starts the local stand-in of the web servers, loads
 // scene 0 and runs frames, reading typed commands from standard input until `quit` or its end.
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -71,8 +73,11 @@ public static class Program
 			case "load":
 				Engine.LoadSceneNow(int.Parse(words[1]));
 				break;
+			case "helper":
+				Helper(words[1], words[2], string.Join(" ", words.Skip(3).Where(w => !w.Contains('='))), words.Skip(3).Where(w => w.Contains('=')).ToArray());
+				break;
 			default:
-				System.Console.WriteLine("commands: frames N | send TYPE METHOD [ARG] | key NAME | hold NAME | release NAME | touch X Y [PHASE] | untouch | type TEXT | look | scene | load N | quit");
+				System.Console.WriteLine("commands: frames N | send TYPE METHOD [ARG] | key NAME | hold NAME | release NAME | touch X Y [PHASE] | untouch | type TEXT | look | scene | load N | helper TYPE METHOD PATH [FIELD=VALUE...] | quit");
 				break;
 		}
 	}
@@ -98,6 +103,45 @@ public static class Program
 		else if (param != null && param.IsEnum) value = Enum.Parse(param, arg, true);
 		else if (param != null && param != typeof(string) && param != typeof(object)) value = Convert.ChangeType(arg, param, System.Globalization.CultureInfo.InvariantCulture);
 		target.SendMessage(method, value);
+	}
+
+	/// <summary>The editor's part for its helpers: Add Component of TYPE on the scene object at PATH (its
+	/// inspector values as the editor gives them, or as FIELD=VALUE sets them), then the [ContextMenu]
+	/// METHOD run, in the editor's development build; prints what the helper keeps in its list fields.</summary>
+	public static Component Helper(string typeName, string method, string path, string[] settings)
+	{
+		Type type = Engine.FindType(typeName);
+		GameObject target = Engine.Objects.FirstOrDefault(o => Path(o.transform) == path);
+		if (type == null || target == null) { System.Console.WriteLine(type == null ? "no type " + typeName : "no object at " + path); return null; }
+		var menus = type.GetMethods().Where(m => m.IsDefined(typeof(ContextMenu), false)).ToList();
+		MethodInfo run = menus.FirstOrDefault(m => m.Name == method);
+		if (run == null) { System.Console.WriteLine("context menu of " + typeName + ": " + string.Join(", ", menus.Select(m => m.Name + " (\"" + m.GetCustomAttribute<ContextMenu>().menuItem + "\")"))); return null; }
+		Component helper = target.AddComponent(type);
+		var fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
+		foreach (FieldInfo f in fields.Where(f => f.GetValue(helper) == null))
+		{
+			if (f.FieldType == typeof(string)) f.SetValue(helper, "");
+			else if (f.FieldType.IsArray) f.SetValue(helper, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+			else if (typeof(IList).IsAssignableFrom(f.FieldType)) f.SetValue(helper, Activator.CreateInstance(f.FieldType));
+		}
+		foreach (string[] kv in settings.Select(s => s.Split('=', 2)))
+		{
+			FieldInfo f = type.GetField(kv[0]);
+			f.SetValue(helper, f.FieldType == typeof(string[]) ? kv[1].Split(',', StringSplitOptions.RemoveEmptyEntries) : f.FieldType.IsEnum ? Enum.Parse(f.FieldType, kv[1], true) : Convert.ChangeType(kv[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+		}
+		string debugBuild = Environment.GetEnvironmentVariable(Debug.DebugBuildSetting);
+		Environment.SetEnvironmentVariable(Debug.DebugBuildSetting, "1");
+		try { run.Invoke(helper, null); }
+		catch (TargetInvocationException e) { System.Console.WriteLine(typeName + "." + method + " failed: " + e.InnerException.GetType().Name + ": " + e.InnerException.Message); }
+		finally { Environment.SetEnvironmentVariable(Debug.DebugBuildSetting, debugBuild); }
+		foreach (FieldInfo f in fields.Where(f => f.GetValue(helper) is IList))
+		{
+			var list = (IList)f.GetValue(helper);
+			System.Console.WriteLine(f.Name + ": " + list.Count);
+			foreach (object item in list)
+				System.Console.WriteLine("  " + (item is Component c ? Path(c.transform) : item is string || item == null ? item : string.Join(", ", item.GetType().GetFields().Select(x => x.Name + " " + x.GetValue(item)))));
+		}
+		return helper;
 	}
 
 	static void Look()

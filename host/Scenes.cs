@@ -39,9 +39,11 @@ public static class Scenes
 			case 0:
 				Root("UI Root", typeof(UIManagerBoot));
 				Root("Localization", typeof(Localization)).GetComponent<Localization>().languages = new[] { Resources.Load<TextAsset>("Chinese") };
-				Root("SaveGame", typeof(SaveGame));
+				// the cheat codes (kept for the run with the save): the names of the OnCheatCode methods that they broadcast
+				Root("SaveGame", typeof(SaveGame), typeof(CheatCodes)).GetComponent<CheatCodes>().m_cheatCodes = new[] { "UnlockAll", "ResetSave", "ResetProfile", "SL", "Ach", "RA", "RL", "DS", "STS", "KB", "ConnectFB", "DisconnectFB", "PageFill", "PageClear" };
 				Root("SyncGame", typeof(SyncGame));
-				Root("ExternalSDKTools", typeof(ExternalSDKTools));
+				// the SDK objects ride on the object that the native side calls back and that keeps itself for the run
+				Root("ExternalSDKTools", typeof(ExternalSDKTools), typeof(SDKManager), typeof(VideoADSAward));
 				Root("PlayerDiamondManager", typeof(PlayerDiamondManager));
 				Root("SystemTimeManager", typeof(SystemTimeManager));
 				Root("ChallengeManager", typeof(ChallengeManager));

@@ -1,0 +1,52 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class EditorAndCheatTests
+{
+	static void HoldCornerTouch()
+	{
+		Input.SetTouch(new Vector2(Screen.width - 30, Screen.height - 20));
+		for (int i = 0; i < 120; i++) Engine.Frame();
+		Input.EndTouch();
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void ACheatCodeTypedAfterACornerTouchInADevelopmentBuildTakesEffectAndIsSaved()
+	{
+		Environment.SetEnvironmentVariable(Debug.DebugBuildSetting, null);
+		Player.Start();
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu));
+		Assert.True(g_SaveData.m_curPlayer.GetLevelsUnlockedCount() < g_Globals.m_maxLevels);
+
+		HoldCornerTouch();
+		Assert.False(TouchScreenKeyboard.Finish("UnlockAll"));
+
+		Environment.SetEnvironmentVariable(Debug.DebugBuildSetting, "1");
+		try
+		{
+			HoldCornerTouch();
+			Assert.True(TouchScreenKeyboard.Finish("UnlockAll"));
+			Engine.Frame();
+		}
+		finally { Environment.SetEnvironmentVariable(Debug.DebugBuildSetting, null); }
+
+		PlayerPrefs.Reload();
+		Assert.True(g_SaveData.Load());
+		Assert.Equal(g_Globals.m_maxLevels, g_SaveData.m_curPlayer.GetLevelsUnlockedCount());
+	}
+
+	[Fact]
+	public void AHelperPlacedOnTheMenusUIRootKeepsEveryLabelUnderIt()
+	{
+		Player.Start();
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu));
+		GameObject root = GameObject.Find("UI Root");
+
+		var helper = (CollectLabels)Program.Helper("CollectLabels", "CollectSprites", "UI Root", new string[0]);
+
+		Assert.NotEmpty(helper.m_labelList);
+		Assert.Equal(root.GetComponentsInChildren<UILabel>(true), helper.m_labelList);
+	}
+}
