@@ -5,7 +5,7 @@
 using System.Linq;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public static readonly string[] Names =
 	{
