@@ -15,6 +15,8 @@ public static class Player
 		LocalServer.Start();
 		Engine.Reset();
 		PlayerPrefs.Reload();
+		// a new process: the boot's SaveGame loads the saved data again
+		typeof(SaveGame).GetField("m_firstLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 		Scenes.Start();
 	}
 
