@@ -57,8 +57,6 @@ public static partial class Scenes
 			case 1:
 				camera.AddComponent<AudioSource>();
 				Menu(Root("UI Root", typeof(UIManagerMain)).transform);
-				Root("ScreenChallengeMap", typeof(ScreenChallengeMap));
-				Root("ChallengeList", typeof(ChallengeList));
 				Root("ScreenSuitsManager", typeof(ScreenSuitsManager));
 				Root("TipsPanelUI", typeof(TipsPanelUI));
 				break;
@@ -113,6 +111,7 @@ public static partial class Scenes
 		Node(start, "Label", true, typeof(UILabel));
 		Node(start, "Background", true, typeof(UISprite));
 		suits.startGameBtn = start.gameObject;
+		MenuChallenges(menu);
 	}
 
 	/// <summary>The dialogs and bars that every screen's UIManager shows by name.</summary>

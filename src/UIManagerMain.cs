@@ -34,6 +34,10 @@ public class UIManagerMain : UIManager
 	// One per gadget, in Gadget order.
 	public Transform[] m_suitPrefabs;
 
+	// The Achievements screen's list, and its tab: one per achievement.
+	public Transform m_achievementList;
+	public GameObject m_achievementTab;
+
 	[HideInInspector]
 	public GameState m_state = GameState.Null;
 
@@ -95,6 +99,14 @@ public class UIManagerMain : UIManager
 	{
 		// Lives keep regenerating while the menu is open.
 		g_SaveData.m_game.UpdateLifeRegen(false);
+
+		// The sign-in panel shows once a run, on a new day by the server's time, as soon as that time is known.
+		if (!SignInManager.hasShowSignIn && SystemTimeManager.Instance.hasServerDateTime())
+		{
+			SignInManager.hasShowSignIn = true;
+			if (SignInManager.startCheckSignInShow())
+				SetVisibility("DialogSignIn", true);
+		}
 
 		if (m_overlay != null && m_overlay.alpha > 0f)
 		{
@@ -197,8 +209,8 @@ public class UIManagerMain : UIManager
 	}
 
 	/// <summary>
-	/// The suit chosen in SuitChoosePanel plays the selected level in its world's scene; with no
-	/// life left the refill dialog opens instead.
+	/// The suit chosen in SuitChoosePanel plays the selected level in its world's scene, in the mode
+	/// that its level button chose; with no life left the refill dialog opens instead.
 	/// </summary>
 	public void ButtonStartLevel()
 	{
@@ -210,9 +222,71 @@ public class UIManagerMain : UIManager
 			return;
 		}
 
-		g_AllLevels.SetGameMode(GameMode.Story);
 		GridWorld.ResetGameCounters();
 		Application.LoadLevel(g_Globals.m_sceneGameBase + g_AllWorlds.GetSelWorldNum() - 1);
+	}
+
+	/// <summary>
+	/// The challenge list; between the Christmas challenge's own dates it shows that challenge
+	/// instead. Also the way back from a challenge's map.
+	/// </summary>
+	public void ButtonChallenges()
+	{
+		ChallengeManager.challengeType = ChallengeManager._instance.IsChristmasOn() ? ChallengeType.Christmas : ChallengeType.normal;
+		ChallengeManager._instance.HasEnterChallenge = true;
+		EnterGameState(GameState.ChallengeList);
+	}
+
+	/// <summary>
+	/// A level button of the challenge map (a ChallengeButtonLevel in the world of the map's
+	/// challenge); a level not reached yet has its collider off. It goes on to the suit choice.
+	/// </summary>
+	public void ButtonChallengeLevel(GameObject sender)
+	{
+		if (!sender.collider.enabled || !g_AllWorlds.SetSelLevelNum(sender.GetComponent<ChallengeButtonLevel>().index + 1))
+			return;
+
+		g_AllLevels.SetGameMode(GameMode.Challenge);
+		EnterGameState(GameState.ChooseSuit);
+	}
+
+	public void ButtonCloseDialogSignIn()
+	{
+		SetVisibility("DialogSignIn", false);
+	}
+
+	public void ButtonAchievements()
+	{
+		EnterGameState(GameState.Achievements);
+		RefreshAchievements();
+	}
+
+	/// <summary>
+	/// A tab per achievement: locked, unlocked, or unread with its XP button.
+	/// </summary>
+	void RefreshAchievements()
+	{
+		foreach (Transform tab in m_achievementList)
+			NGUITools.Destroy(tab.gameObject);
+
+		Achievements achievements = g_SaveData.m_curPlayer.GetAchievements();
+		for (Achievement a = 0; a < Achievement.MAX; a++)
+		{
+			AchievementTabState state = achievements.IsUnread(a) ? AchievementTabState.Unread : achievements.IsUnlocked(a) ? AchievementTabState.Unlocked : AchievementTabState.Locked;
+			NGUITools.AddChild(m_achievementList.gameObject, m_achievementTab).GetComponent<AchievementTab>().SetupTab((int)a + 1, Localization.Localize(achievements.ToString(a)), Localization.Localize(achievements.ToString(a) + "_Desc"), gameObject, state);
+		}
+		m_achievementList.GetComponent<UIGrid>().repositionNow = true;
+	}
+
+	/// <summary>
+	/// The XP button of an unread achievement's tab: the achievement is read and gives its XP.
+	/// </summary>
+	public void ButtonAchievementRead(GameObject sender)
+	{
+		g_SaveData.m_curPlayer.GetAchievements().MarkAsRead((Achievement)NGUITools.FindInParents<AchievementTab>(sender).m_achievementIndex);
+		m_expBarNotification.GiveXP(g_Globals.m_xpAchievement, m_isExpBarNotificationVisible);
+		g_SaveData.Save();
+		RefreshAchievements();
 	}
 
 	/// <summary>
