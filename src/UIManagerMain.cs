@@ -232,6 +232,14 @@ public class UIManagerMain : UIManager
 	/// </summary>
 	public void ButtonChallenges()
 	{
+		// The challenges are sold (product 6, ExternalSDKTools.BuySuccess): until they are bought
+		// the button asks the store.
+		if (!ChallengeManager._instance.ChallengeBuyed)
+		{
+			ExternalSDKTools.getInstance().Purchase("6", 0, 0);
+			return;
+		}
+
 		ChallengeManager.challengeType = ChallengeManager._instance.IsChristmasOn() ? ChallengeType.Christmas : ChallengeType.normal;
 		ChallengeManager._instance.HasEnterChallenge = true;
 		EnterGameState(GameState.ChallengeList);

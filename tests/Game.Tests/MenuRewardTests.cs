@@ -33,11 +33,21 @@ public class MenuRewardTests
 		return ui;
 	}
 
+	/// <summary>The challenges are sold: the button asks the store, and only the billing's answer, played here by the test, opens them.</summary>
+	static void OpenChallenges(UIManagerMain menu)
+	{
+		menu.ButtonChallenges();
+		Assert.NotEqual(GameState.ChallengeList, menu.m_state);
+		Player.RunUntil(() => false, 5);
+		ExternalSDKTools.getInstance().SendMessage("BuySuccess", "");
+		menu.ButtonChallenges();
+	}
+
 	[Fact]
 	public void AChallengeLevelWonKeepsItsStarsAndOpensTheNextLevel()
 	{
 		UIManagerMain menu = Menu();
-		menu.ButtonChallenges();
+		OpenChallenges(menu);
 		Player.RunUntil(() => false, 5);
 		Assert.Equal(ChallengeType.normal, ChallengeManager.challengeType);
 		Assert.False(ChallengeList.instance.panelChristmas.activeSelf);
@@ -74,7 +84,7 @@ public class MenuRewardTests
 	{
 		UIManagerMain menu = Menu();
 		menu.OnCheatCodeUnlockAll();
-		menu.ButtonChallenges();
+		OpenChallenges(menu);
 		Player.RunUntil(() => false, 5);
 		ChallengeList.instance.challengeTabs[0].GetComponent<ChallengeTab>().ButtonChallengeTab();
 		Player.RunUntil(() => false, 5);
