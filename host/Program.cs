@@ -57,6 +57,9 @@ public static class Program
 			case "untouch":
 				Input.EndTouch();
 				break;
+			case "drag":
+				Drag(words[1], words[2]);
+				break;
 			case "type":
 				if (!TouchScreenKeyboard.Finish(words.Length > 1 ? string.Join(" ", words.Skip(1)) : ""))
 					System.Console.WriteLine("no keyboard is open");
@@ -77,7 +80,7 @@ public static class Program
 				Helper(words[1], words[2], string.Join(" ", words.Skip(3).Where(w => !w.Contains('='))), words.Skip(3).Where(w => w.Contains('=')).ToArray());
 				break;
 			default:
-				System.Console.WriteLine("commands: frames N | send TYPE METHOD [ARG] | key NAME | hold NAME | release NAME | touch X Y [PHASE] | untouch | type TEXT | look | scene | load N | helper TYPE METHOD PATH [FIELD=VALUE...] | quit");
+				System.Console.WriteLine("commands: frames N | send TYPE METHOD [ARG] | key NAME | hold NAME | release NAME | touch X Y [PHASE] | untouch | drag FROM TO | type TEXT | look | scene | load N | helper TYPE METHOD PATH [FIELD=VALUE...] | quit");
 				break;
 		}
 	}
@@ -97,7 +100,7 @@ public static class Program
 		object value = arg;
 		if (param == typeof(GameObject))
 		{
-			value = Engine.Objects.OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault(o => o.name == arg);
+			value = Named(arg);
 			if (value == null) { System.Console.WriteLine("no object named " + arg); return; }
 		}
 		else if (param != null && param.IsEnum) value = Enum.Parse(param, arg, true);
@@ -143,6 +146,28 @@ public static class Program
 		}
 		return helper;
 	}
+
+	/// <summary>A finger on the scene object FROM that lifts it (a short move up, as a sticker is picked from
+	/// its list), carries it across to the object TO and lets go there, a frame per step: the UI camera
+	/// turns it into NGUI's press, drag and drop.</summary>
+	public static void Drag(string from, string to)
+	{
+		GameObject a = Named(from), b = Named(to);
+		if (a == null || b == null) { System.Console.WriteLine("no object named " + (a == null ? from : to)); return; }
+		Camera cam = UICamera.currentCamera;
+		Vector2 start = cam.WorldToScreenPoint(a.transform.position), end = cam.WorldToScreenPoint(b.transform.position);
+		Input.SetTouch(start);
+		Engine.Frame();
+		for (int i = 0; i <= 10; i++)
+		{
+			Input.SetTouch(Vector2.Lerp(start + new Vector2(0f, 20f), end, i / 10f));
+			Engine.Frame();
+		}
+		Input.EndTouch();
+		Engine.Frame();
+	}
+
+	static GameObject Named(string name) { return Engine.Objects.OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault(o => o.name == name); }
 
 	static void Look()
 	{

@@ -49,7 +49,7 @@ public static partial class Scenes
 				Root("SystemTimeManager", typeof(SystemTimeManager));
 				Root("ChallengeManager", typeof(ChallengeManager));
 				Root("ClientAndSerManager", typeof(ClientAndSerManager));
-				Root("UIStoreManager", typeof(UIStoreManager));
+				Store(Root("UIStoreManager", typeof(UIStoreManager)).GetComponent<UIStoreManager>());
 				Root("ShareManager", typeof(ShareManager));
 				Root("CDKeyManager", typeof(CDKeyManager));
 				Root("ADInit", typeof(ADInit));
@@ -60,14 +60,13 @@ public static partial class Scenes
 				Root("ScreenChallengeMap", typeof(ScreenChallengeMap));
 				Root("ChallengeList", typeof(ChallengeList));
 				Root("ScreenSuitsManager", typeof(ScreenSuitsManager));
-				Root("TipsPanelUI", typeof(TipsPanelUI));
 				break;
 			case 10:
 				camera.AddComponent<SoundMan>();
-				Dialogs(Root("UI Root", typeof(Camera), typeof(UIManagerTutorials)).transform);
+				Tutorials(Root("UI Root", typeof(Camera), typeof(UIManagerTutorials)).GetComponent<UIManagerTutorials>());
 				break;
 			case 11:
-				Dialogs(Root("UI Root", typeof(Camera), typeof(UIManagerAlbum)).transform);
+				Album(Root("UI Root", typeof(Camera), typeof(UICamera), typeof(UIManagerAlbum)));
 				break;
 			case 20:
 				Level(camera, typeof(GridWorldBonusLevel), typeof(UIManagerInGame));
@@ -76,7 +75,7 @@ public static partial class Scenes
 				Level(camera, typeof(GridWorldEndless), typeof(UIManagerEndless));
 				break;
 			default:
-				if (index >= g_Globals.m_cutsceneBase) Root("UI Root", typeof(Camera), typeof(UIManagerCutscene));
+				if (index >= g_Globals.m_cutsceneBase) Cutscene(Root("UI Root", typeof(Camera), typeof(UIManagerCutscene)).GetComponent<UIManagerCutscene>(), index);
 				else Level(camera, typeof(GridWorld), typeof(UIManagerInGame));
 				break;
 		}

@@ -1271,7 +1271,7 @@ public class UIManagerInGame : UIManagerHUD
                         else if (m_showTutorial == ShowTutorial.Action && SuitChoosePanel.suitIndex == 1 &&
                                  !NewTutorialManager.GetTutorialPass((Gadget)SuitChoosePanel.suitIndex))
                         {
-                            SetVisibility("InGameTutorial02", true);
+                            m_newTutorialShow = NewTutorialManager.tutorialPause = true;
                         }
                         else if (m_showTutorial == ShowTutorial.Super)
                         {

@@ -216,6 +216,15 @@ public class UIManagerMain : UIManager
 	}
 
 	/// <summary>
+	/// The album opens from the screen it was tapped on, and its back button returns there.
+	/// </summary>
+	public void ButtonAlbum()
+	{
+		UIManagerAlbum.albumBackState = m_state;
+		Application.LoadLevel(g_Globals.m_sceneAlbum);
+	}
+
+	/// <summary>
 	/// What the SDK sold from the menu, by product key: 6 is the challenges, 7 to 12 the suits
 	/// from index 3 to 8.
 	/// </summary>

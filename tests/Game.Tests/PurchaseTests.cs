@@ -14,8 +14,9 @@ public class PurchaseTests
 		Player.RunUntil(() => false, 30);
 		Assert.Equal(diamonds, g_SaveData.m_curPlayer.GetTokens());
 
+		// the first payment brings the first-pay award's 150 diamonds too
 		ExternalSDKTools.getInstance().SendMessage("BuySuccess", "");
-		Assert.Equal(diamonds + 10, g_SaveData.m_curPlayer.GetTokens());
+		Assert.Equal(diamonds + 10 + 150, g_SaveData.m_curPlayer.GetTokens());
 	}
 
 	[Fact]
