@@ -18,6 +18,7 @@ public static class Player
 		// a new process: the boot's SaveGame loads the saved data again
 		typeof(SaveGame).GetField("m_firstLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 		SignInManager.hasShowSignIn = false;
+		UIManagerMain.m_startState = GameState.Start;
 		Scenes.Start();
 	}
 
