@@ -71,9 +71,11 @@ public static partial class Scenes
 				break;
 			case 20:
 				Level(camera, typeof(GridWorldBonusLevel), typeof(UIManagerInGame));
+				Bonus(camera.GetComponent<GridWorld>());
 				break;
 			case 21:
 				Level(camera, typeof(GridWorldEndless), typeof(UIManagerEndless));
+				Endless(camera.GetComponent<GridWorldEndless>());
 				break;
 			default:
 				if (index >= g_Globals.m_cutsceneBase) Root("UI Root", typeof(Camera), typeof(UIManagerCutscene));
@@ -113,6 +115,7 @@ public static partial class Scenes
 		Node(start, "Label", true, typeof(UILabel));
 		Node(start, "Background", true, typeof(UISprite));
 		suits.startGameBtn = start.gameObject;
+		EndlessMenu(menu);
 	}
 
 	/// <summary>The dialogs and bars that every screen's UIManager shows by name.</summary>

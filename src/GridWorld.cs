@@ -375,8 +375,8 @@ public class GridWorld : MonoBehaviour
 		// the water is started again once the level stands
 		m_waterSim = null;
 
-		m_cutsceneState = CutsceneState.None;
-		m_cutsceneCurTime = 0f;
+		// a next round leaves the end of the last one: its HUD comes back
+		EnterCutsceneState(CutsceneState.None);
 		m_endOfLevelActivated = false;
 		m_endOfLevelTimer = -1f;
 		m_bossFight = null;
@@ -1310,8 +1310,16 @@ public class GridWorld : MonoBehaviour
 		}
 	}
 
+	// the level is reloaded: what the optimizer tracks goes with it (the endless power-ups have no other root)
 	public void OptimizerClear()
 	{
+		foreach (GameObject obj in m_optimizerList)
+		{
+			if (obj != null)
+			{
+				Destroy(obj);
+			}
+		}
 		m_optimizerSet.Clear();
 		m_optimizerList.Clear();
 	}

@@ -162,6 +162,7 @@ public class GridWorldEndless : GridWorld
 			return false;
 		}
 		
+		m_endOfLevelActivated = true;
 		EnterCutsceneState(CutsceneState.CE2_EndlessEnd);
 		
 		// Update counts this down and calls LoadNextLevel when it reaches zero.

@@ -385,6 +385,8 @@ public class UIManagerEndless : UIManagerHUD
 				m_endOfLevelScoreLabel.text = string.Empty;
 				m_endOfLevelScoreLabelScale = m_endOfLevelScoreLabel.transform.localScale;
 				m_endOfLevelScoreValueTgt = GridWorld.m_distanceCounter;
+				// the run ends here: its distance is kept when it beats the record
+				g_SaveData.m_curPlayer.SetEndlessRecord( GridWorld.m_distanceCounter );
 				
 				//xp count up
 				m_endOfLevelBonusCounter.text = g_Misc.PointsToString( GridWorld.m_gemsCounter ) +" c";

@@ -940,6 +940,8 @@ public class UIManagerInGame : UIManagerHUD
 
                     m_endOfLevelBonusLabelLevel.GetComponent<UILabel>().text =
                         (g_SaveData.m_curPlayer.GetPlayerLevel() + 1).ToString();
+                    // the stage's gems count as XP, as a level's gems do
+                    m_expBarNotification.GiveXP(GridWorld.m_gemsCounter, m_isExpBarNotificationVisible, 0);
                 }
                 break;
 

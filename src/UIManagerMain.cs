@@ -215,6 +215,53 @@ public class UIManagerMain : UIManager
 		Application.LoadLevel(g_Globals.m_sceneGameBase + g_AllWorlds.GetSelWorldNum() - 1);
 	}
 
+	public void ButtonEndless()
+	{
+		EnterGameState(GameState.EndlessMode);
+	}
+
+	/// <summary>
+	/// A suit card of the endless mode (the sender) takes the suit in or out of the run's suits; a
+	/// locked suit cannot be taken.
+	/// </summary>
+	public void ButtonSuitCard(GameObject sender)
+	{
+		UISuitCard card = sender.GetComponent<UISuitCard>();
+		int suit = (int)card.m_info.m_gadget;
+		if (g_SaveData.m_game.GetSuitState(suit) != SuitState.Locked)
+			card.SuitCardPressed(suit, g_SaveData.m_curPlayer.IsSuitSelected(suit), false);
+	}
+
+	/// <summary>
+	/// An endless run needs one chosen suit at least (its blocks are drawn from them); with no life
+	/// left the refill dialog opens instead.
+	/// </summary>
+	public void ButtonStartEndless()
+	{
+		if (g_SaveData.m_curPlayer.CountSelectedSuits() == 0)
+			return;
+		if (g_SaveData.m_game.GetLives() < 1)
+		{
+			ButtonMapRefillLives();
+			return;
+		}
+
+		g_AllLevels.SetGameMode(GameMode.Endless);
+		GridWorld.ResetGameCounters();
+		GridWorldEndless.m_endlessDifficultyLevel = 0;
+		Application.LoadLevel(g_Globals.m_sceneEndless);
+	}
+
+	/// <summary>
+	/// The level-up plays the bonus stage, which returns to this screen.
+	/// </summary>
+	public void ButtonLevelUp()
+	{
+		m_levelUpLastGameState = m_state;
+		m_expBarNotification.LevelUp();
+		Application.LoadLevel(g_Globals.m_sceneBonus);
+	}
+
 	/// <summary>
 	/// What the SDK sold from the menu, by product key: 6 is the challenges, 7 to 12 the suits
 	/// from index 3 to 8.

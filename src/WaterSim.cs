@@ -60,7 +60,8 @@ public class WaterSim : MonoBehaviour
 			}
 			start = y + 1;
 		}
-		return m_areas.Count > 0;
+		// a level with a liquid layer keeps its sim, water or not: the endless power-ups ask it at every step
+		return true;
 	}
 
 	bool IsClosedRow(int y)

@@ -1,0 +1,89 @@
+using UnityEngine;
+using Xunit;
+
+public class EndlessTests
+{
+	static UIManagerMain Menu(bool keepData = false)
+	{
+		Player.Start(keepData);
+		Assert.True(Player.RunUntil(() => UIManagerMain.Instance != null && UIManagerMain.Instance.m_state != GameState.Null));
+		return UIManagerMain.Instance;
+	}
+
+	static UIManagerEndless StartRun(UIManagerMain menu)
+	{
+		menu.ButtonEndless();
+		menu.ButtonStartEndless();
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneEndless));
+		return Camera.main.GetComponent<GridWorld>().m_userInterface.GetComponent<UIManagerEndless>();
+	}
+
+	// the spikes at the right of each round's start take the hearts one after the other
+	static void DieAtTheStart(GridWorld world)
+	{
+		Input.Press(KeyCode.RightArrow);
+		Assert.True(Player.RunUntil(() => world.m_gameOver));
+		Input.Release(KeyCode.RightArrow);
+		Assert.True(GameObject.Find("ScreenContinue_EndlessMode").activeSelf);
+		world.m_userInterface.SendMessage("ButtonContinueEndlessEnd");
+	}
+
+	[Fact]
+	public void AnEndlessRunGoesDownRoundByRoundAndItsDistanceIsTheRecordOfTheNextRun()
+	{
+		UIManagerMain menu = Menu();
+		menu.ButtonEndless();
+		menu.ButtonStartEndless();
+		Player.RunUntil(() => false, 5);
+		menu.ButtonSuitCard(GameObject.Find("SuitCardWings"));
+		// no suit chosen (a locked one is not taken): the run does not start
+		Assert.Equal(g_Globals.m_sceneMainMenu, Application.loadedLevel);
+		menu.ButtonSuitCard(GameObject.Find("SuitCardArrow"));
+		menu.ButtonSuitCard(GameObject.Find("SuitCardBomb"));
+		Gadget[] suits = { Gadget.Arrow, Gadget.Bomb };
+		Assert.Equal(suits, g_SaveData.m_curPlayer.GetSelectedSuits());
+
+		UIManagerEndless ui = StartRun(menu);
+		GridWorld world = Camera.main.GetComponent<GridWorld>();
+		Input.Press(KeyCode.DownArrow);
+		Assert.True(Player.RunUntil(() => GridWorld.m_distanceOffset > 0));
+		int firstRound = GridWorld.m_distanceOffset;
+		Assert.True(Player.RunUntil(() => GridWorld.m_distanceOffset > firstRound));
+		Input.Release(KeyCode.DownArrow);
+		// the power-ups on the way gave the player a chosen suit
+		Assert.Contains(g_Globals.m_gadget, suits);
+		Assert.True(Player.RunUntil(() => ui.m_distanceLabel.text == GridWorld.m_distanceCounter + " m" && GridWorld.m_distanceCounter > firstRound));
+
+		DieAtTheStart(world);
+		int distance = GridWorld.m_distanceCounter;
+		Assert.True(Player.RunUntil(() => ui.m_endOfLevelScoreLabel.text == distance + " m" && ui.m_endOfLevelNewHighScoreLabel.activeSelf));
+
+		Engine.Quit();
+		ui = StartRun(Menu(keepData: true));
+		DieAtTheStart(Camera.main.GetComponent<GridWorld>());
+		Assert.True(Player.RunUntil(() => ui.m_endOfLevelScoreLabel.text == "1 m"));
+		Assert.Equal(distance + " m", GameObject.Find("RankingTabSelf(Clone)").GetComponent<EndlessTab>().m_distance.text);
+		Assert.Equal(distance, g_SaveData.m_curPlayer.GetEndlessRecord());
+	}
+
+	[Fact]
+	public void ALevelUpPlaysTheBonusStageWhoseGemsCountAsXPAndReturnsToTheScreenItLeft()
+	{
+		UIManagerMain menu = Menu();
+		menu.ButtonPlay();
+		g_SaveData.m_curPlayer.AddXP(40000);
+		menu.ButtonLevelUp();
+		Assert.Equal(1, g_SaveData.m_curPlayer.GetPlayerLevel());
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneBonus));
+		var ui = Camera.main.GetComponent<GridWorld>().m_userInterface.GetComponent<UIManagerInGame>();
+
+		// the player falls past the gems of its column to the end of the stage
+		Assert.True(Player.RunUntil(() => ui.m_state == InGameState.EndOfLevelBonus));
+		Assert.False(GameObject.Find("EndingDetector").GetComponent<EndingDetector>().enabled);
+		Assert.Equal(3, GridWorld.m_gemsCounter);
+		Assert.Equal("3 c", ui.m_gemsLabel.text);
+		Assert.Equal(40003, g_SaveData.m_curPlayer.GetXP());
+		ui.SendMessage("ButtonNext");
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu && UIManagerMain.Instance.m_state == GameState.Map));
+	}
+}
