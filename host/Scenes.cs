@@ -68,9 +68,11 @@ public static partial class Scenes
 				break;
 			case 20:
 				Level(camera, typeof(GridWorldBonusLevel), typeof(UIManagerInGame));
+				Bonus(camera.GetComponent<GridWorld>());
 				break;
 			case 21:
 				Level(camera, typeof(GridWorldEndless), typeof(UIManagerEndless));
+				Endless(camera.GetComponent<GridWorldEndless>());
 				break;
 			default:
 				if (index >= g_Globals.m_cutsceneBase) Cutscene(Root("UI Root", typeof(Camera), typeof(UIManagerCutscene)).GetComponent<UIManagerCutscene>(), index);
@@ -111,6 +113,7 @@ public static partial class Scenes
 		Node(start, "Background", true, typeof(UISprite));
 		suits.startGameBtn = start.gameObject;
 		MenuChallenges(menu);
+		EndlessMenu(menu);
 	}
 
 	/// <summary>The dialogs and bars that every screen's UIManager shows by name.</summary>
