@@ -109,6 +109,7 @@ public static partial class Scenes
 		store.m_Tabs = types.Select((t, i) => Node(store.storePanel.transform, "Tab" + i.ToString("D2")).gameObject).ToArray();
 		for (int i = 0; i < 4; i++)
 			Node(store.m_pages[(int)StoreType.Sticker].transform, "ItemSticker" + i, true, typeof(StoreItemSticker)).GetComponent<StoreItemSticker>().index = 12 + i;
+		StoreItems(store);
 
 		var tips = Node(store.transform, "TipsPanelUI", true, typeof(TipsPanelUI)).GetComponent<TipsPanelUI>();
 		tips.prefabs = new[] { Prefab("TipSuit", 0, typeof(TipSuitControl)), Prefab("TipDiamond", 0, typeof(TipDiamondControl)),

@@ -45,7 +45,8 @@ public static partial class Scenes
 				Root("SyncGame", typeof(SyncGame));
 				// the SDK objects ride on the object that the native side calls back and that keeps itself for the run
 				Root("ExternalSDKTools", typeof(ExternalSDKTools), typeof(SDKManager), typeof(VideoADSAward));
-				Root("PlayerDiamondManager", typeof(PlayerDiamondManager));
+				// the suits of the daily discount (DiscountSuitIndex, Monday to Saturday: the suits from 3)
+				Root("PlayerDiamondManager", typeof(PlayerDiamondManager)).GetComponent<PlayerDiamondManager>().IsDiscountList = Enumerable.Range(0, 9).Select(i => i > 2).ToList();
 				Root("SystemTimeManager", typeof(SystemTimeManager));
 				Root("ChallengeManager", typeof(ChallengeManager));
 				Root("ClientAndSerManager", typeof(ClientAndSerManager));
@@ -57,7 +58,6 @@ public static partial class Scenes
 			case 1:
 				camera.AddComponent<AudioSource>();
 				Menu(Root("UI Root", typeof(UIManagerMain)).transform);
-				Root("ScreenSuitsManager", typeof(ScreenSuitsManager));
 				break;
 			case 10:
 				camera.AddComponent<SoundMan>();
@@ -98,7 +98,7 @@ public static partial class Scenes
 
 		// the suit choice: a scrolled grid with one picture "x_N" per suit, and the start button
 		var suits = Node(menu, "ChooseSuit", false, typeof(SuitChoosePanel)).GetComponent<SuitChoosePanel>();
-		Transform grid = Node(Node(suits.transform, "Suits", true, typeof(UIDraggablePanel)), "Grid", true, typeof(UIGrid), typeof(UICenterOnChild));
+		Transform grid = Node(Node(suits.transform, "SuitsScroll", true, typeof(UIDraggablePanel)), "Grid", true, typeof(UIGrid), typeof(UICenterOnChild));
 		suits.m_challengeMapTextureGrid = grid.GetComponent<UIGrid>();
 		suits.m_challengeMapTextureCenter = grid.GetComponent<UICenterOnChild>();
 		suits.textures = Enumerable.Range(0, g_Globals.m_maxSuits).Select(i => Node(grid, "x_" + i, true, typeof(UITexture)).GetComponent<UITexture>()).ToArray();
@@ -111,6 +111,7 @@ public static partial class Scenes
 		Node(start, "Background", true, typeof(UISprite));
 		suits.startGameBtn = start.gameObject;
 		MenuChallenges(menu);
+		MenuStore(menu);
 	}
 
 	/// <summary>The dialogs and bars that every screen's UIManager shows by name.</summary>

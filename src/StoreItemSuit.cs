@@ -13,6 +13,8 @@ public class StoreItemSuit : MonoBehaviour
         else if (g_SaveData.m_curPlayer.buyStoreSuit(int.Parse(payKey)))
         {
             UIStoreManager.instance.AddSuitCount((Gadget)(int.Parse(payKey)), 1);
+            g_SaveData.m_curPlayer.SuitUnlock(int.Parse(payKey));
+            UIManagerMain.buySuitSuccess = true;
 			TipsPanelUI.instance.ShowTip (TipType.tipSuit, int.Parse (payKey) + 100);
         }
     }

@@ -147,6 +147,13 @@ public class UIManagerMain : UIManager
 					if (recommendSuitInfo != null)
 						m_selSuit = (int)recommendSuitInfo.m_gadget;
 				}
+				FindTransform("LabelName", FindTransform("HelpSuit", transform)).GetComponent<UILabel>().text = m_suitPrefabs[m_selSuit].GetComponent<SuitInfo>().m_name;
+				break;
+			case GameState.Suits:
+				SetupSuitCards("Suits", UISuitCardMode.Endless);
+				break;
+			case GameState.UpgradeSuits:
+				SetupSuitCards("UpgradeSuits", UISuitCardMode.Upgrade);
 				break;
 		}
 
@@ -304,6 +311,135 @@ public class UIManagerMain : UIManager
 	{
 		UIManagerAlbum.albumBackState = m_state;
 		Application.LoadLevel(g_Globals.m_sceneAlbum);
+	}
+
+	/// <summary>
+	/// The store, on its suits page; its tabs turn to the other pages.
+	/// </summary>
+	public void ButtonStore()
+	{
+		UIStoreManager.instance.Show(StoreType.Suit);
+	}
+
+	/// <summary>
+	/// The suits: a card per suit, open or locked, the chosen ones marked.
+	/// </summary>
+	public void ButtonSuits()
+	{
+		EnterGameState(GameState.Suits);
+	}
+
+	public void ButtonUpgradeSuits()
+	{
+		EnterGameState(GameState.UpgradeSuits);
+	}
+
+	/// <summary>
+	/// The gift pack of the suit chosen in SuitChoosePanel.
+	/// </summary>
+	public void ButtonSuitGift()
+	{
+		EnterGameState(GameState.SuitGift);
+	}
+
+	/// <summary>
+	/// Back from a suit's help page or the upgrades to the suits, from the gift to the suit choice,
+	/// from the suits to the start.
+	/// </summary>
+	public void ButtonSuitsBack()
+	{
+		EnterGameState(m_state == GameState.SuitGift ? GameState.ChooseSuit : m_state == GameState.Suits ? GameState.Start : GameState.Suits);
+	}
+
+	/// <summary>
+	/// The help page of the suit whose card holds the sender.
+	/// </summary>
+	public void ButtonHelpSuit(GameObject sender)
+	{
+		m_selSuit = (int)NGUITools.FindInParents<UISuitCard>(sender).m_info.m_gadget;
+		EnterGameState(GameState.HelpSuit);
+	}
+
+	/// <summary>
+	/// The help page's suit bought for diamonds (at the day's discount) and unlocked; without
+	/// enough diamonds the store's diamond page opens.
+	/// </summary>
+	public void ButtonHelpSuitBuy()
+	{
+		if (!PlayerDiamondManager.Instance.BuySuit(m_selSuit))
+		{
+			UIStoreManager.instance.Show(StoreType.Diamond);
+			return;
+		}
+
+		g_SaveData.m_curPlayer.SuitUnlock(m_selSuit);
+		g_SaveData.Save();
+		buySuitSuccess = true;
+		EnterGameState(GameState.Suits);
+	}
+
+	/// <summary>
+	/// A suit's card: on the suits screen an open suit is chosen or let go, a locked one shows its
+	/// help page; on the upgrades screen an open suit is upgraded for diamonds, or the store's
+	/// diamond page opens.
+	/// </summary>
+	public void ButtonSuitCard(GameObject sender)
+	{
+		UISuitCard card = NGUITools.FindInParents<UISuitCard>(sender);
+		int suit = (int)card.m_info.m_gadget;
+		if (!card.m_isUnlocked)
+		{
+			if (card.m_mode != UISuitCardMode.Upgrade)
+				ButtonHelpSuit(sender);
+			return;
+		}
+
+		if (card.m_mode != UISuitCardMode.Upgrade)
+			card.SuitCardPressed(suit, g_SaveData.m_curPlayer.IsSuitSelected(suit), false);
+		else if (card.m_isSuper)
+			return;
+		else if (g_SaveData.m_curPlayer.SuitUpgrade(suit))
+			card.SuperUnlock();
+		else
+			UIStoreManager.instance.Show(StoreType.Diamond);
+		g_SaveData.Save();
+	}
+
+	/// <summary>
+	/// The selected world, still locked, opened for diamonds from its first level; without enough
+	/// diamonds the store's diamond page opens.
+	/// </summary>
+	public void ButtonBuyWorldLevel()
+	{
+		int world = g_AllWorlds.GetSelWorldNum() - 1;
+		LevelSaveData first = g_SaveData.m_curPlayer.GetLevel(world * g_Globals.m_maxLevelsPerWorld);
+		if (first.IsUnlocked())
+			return;
+
+		if (!PlayerDiamondManager.Instance.BuyWorldLevel())
+		{
+			UIStoreManager.instance.Show(StoreType.Diamond);
+			return;
+		}
+
+		g_SaveData.m_curPlayer.GetWorld(world).Unlock();
+		first.Unlock();
+		g_SaveData.Save();
+		RefreshMapLevels();
+	}
+
+	public void ButtonCloseDialogCDKeyCallBack()
+	{
+		SetVisibility("DialogCDKeyCallBack", false);
+	}
+
+	/// <summary>
+	/// Each card of the panel set up in the mode of its screen, open where its suit is.
+	/// </summary>
+	void SetupSuitCards(string panel, UISuitCardMode mode)
+	{
+		foreach (UISuitCard card in FindTransform(panel, transform).GetComponentsInChildren<UISuitCard>(true))
+			card.SetupCard(mode, g_SaveData.m_game.GetSuitState((int)card.m_info.m_gadget) != SuitState.Locked);
 	}
 
 	/// <summary>

@@ -103,8 +103,7 @@ namespace UnityEngine
 			if (now == wasActive) return;
 			foreach (Transform t in go.transform.Walk(true).ToList())
 			{
-				if (!t.gameObject.m_activeSelf) continue;
-				if (t != go.transform && !ParentChainActiveBelow(t, go)) continue;
+				if (t != go.transform && (!t.gameObject.m_activeSelf || !ParentChainActiveBelow(t, go))) continue;
 				foreach (Component c in t.gameObject.m_components.ToList())
 				{
 					if (now) { if (s_deferred == null || !s_deferred.Contains(c)) Wake(c); }

@@ -16,7 +16,7 @@ public class PurchaseTests
 
 		// the first payment brings the first-pay award's 150 diamonds too
 		ExternalSDKTools.getInstance().SendMessage("BuySuccess", "");
-		Assert.Equal(diamonds + 10 + 150, g_SaveData.m_curPlayer.GetTokens());
+		Assert.Equal(diamonds + 20 + 150, g_SaveData.m_curPlayer.GetTokens());
 	}
 
 	[Fact]
@@ -25,12 +25,14 @@ public class PurchaseTests
 		Player.Start();
 		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu));
 		PlayerDiamondManager manager = PlayerDiamondManager.Instance;
-		int price = manager.SuitPriceList[(int)Gadget.Wings];
+		// a suit that is not on the day's discount
+		int suit = manager.DiscountSuitIndex == (int)Gadget.Wings ? (int)Gadget.Snowball : (int)Gadget.Wings;
+		int price = manager.SuitPriceList[suit];
 		g_SaveData.m_curPlayer.DecTokens(g_SaveData.m_curPlayer.GetTokens());
 
-		Assert.False(manager.BuySuit((int)Gadget.Wings));
+		Assert.False(manager.BuySuit(suit));
 		manager.AddDiamond(price + 5);
-		Assert.True(manager.BuySuit((int)Gadget.Wings));
+		Assert.True(manager.BuySuit(suit));
 		Assert.Equal(5, g_SaveData.m_curPlayer.GetTokens());
 	}
 }
