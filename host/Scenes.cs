@@ -45,7 +45,8 @@ public static partial class Scenes
 				Root("SyncGame", typeof(SyncGame));
 				// the SDK objects ride on the object that the native side calls back and that keeps itself for the run
 				Root("ExternalSDKTools", typeof(ExternalSDKTools), typeof(SDKManager), typeof(VideoADSAward));
-				Root("PlayerDiamondManager", typeof(PlayerDiamondManager));
+				// the suits of the daily discount (DiscountSuitIndex, Monday to Saturday: the suits from 3)
+				Root("PlayerDiamondManager", typeof(PlayerDiamondManager)).GetComponent<PlayerDiamondManager>().IsDiscountList = Enumerable.Range(0, 9).Select(i => i > 2).ToList();
 				Root("SystemTimeManager", typeof(SystemTimeManager));
 				Root("ChallengeManager", typeof(ChallengeManager));
 				Root("ClientAndSerManager", typeof(ClientAndSerManager));
@@ -57,7 +58,6 @@ public static partial class Scenes
 			case 1:
 				camera.AddComponent<AudioSource>();
 				Menu(Root("UI Root", typeof(UIManagerMain)).transform);
-				Root("ScreenSuitsManager", typeof(ScreenSuitsManager));
 				break;
 			case 10:
 				camera.AddComponent<SoundMan>();
@@ -76,7 +76,11 @@ public static partial class Scenes
 				break;
 			default:
 				if (index >= g_Globals.m_cutsceneBase) Cutscene(Root("UI Root", typeof(Camera), typeof(UIManagerCutscene)).GetComponent<UIManagerCutscene>(), index);
-				else Level(camera, typeof(GridWorld), typeof(UIManagerInGame));
+				else
+				{
+					Level(camera, typeof(GridWorld), typeof(UIManagerInGame));
+					Vignette(camera.transform);
+				}
 				break;
 		}
 	}
@@ -100,7 +104,7 @@ public static partial class Scenes
 
 		// the suit choice: a scrolled grid with one picture "x_N" per suit, and the start button
 		var suits = Node(menu, "ChooseSuit", false, typeof(SuitChoosePanel)).GetComponent<SuitChoosePanel>();
-		Transform grid = Node(Node(suits.transform, "Suits", true, typeof(UIDraggablePanel)), "Grid", true, typeof(UIGrid), typeof(UICenterOnChild));
+		Transform grid = Node(Node(suits.transform, "SuitsScroll", true, typeof(UIDraggablePanel)), "Grid", true, typeof(UIGrid), typeof(UICenterOnChild));
 		suits.m_challengeMapTextureGrid = grid.GetComponent<UIGrid>();
 		suits.m_challengeMapTextureCenter = grid.GetComponent<UICenterOnChild>();
 		suits.textures = Enumerable.Range(0, g_Globals.m_maxSuits).Select(i => Node(grid, "x_" + i, true, typeof(UITexture)).GetComponent<UITexture>()).ToArray();
@@ -114,6 +118,7 @@ public static partial class Scenes
 		suits.startGameBtn = start.gameObject;
 		MenuChallenges(menu);
 		EndlessMenu(menu);
+		MenuStore(menu);
 	}
 
 	/// <summary>The dialogs and bars that every screen's UIManager shows by name.</summary>
@@ -233,6 +238,14 @@ public static partial class Scenes
 		Child(sarcophagus.m_prefab, "Enemy_MangoMummy_SarcFront", typeof(BoxCollider), typeof(AnimDeath));
 		Child(sarcophagus.m_prefab, "Enemy_MangoMummy_SarcBack", typeof(AnimDeath));
 		Child(sarcophagus.m_prefab, "Particle_DustSarcophagus", typeof(ParticleSystem));
+	}
+
+	/// <summary>The story level's vignette before the camera: its opening animation (blank curves, as no art is written).</summary>
+	static void Vignette(Transform camera)
+	{
+		var vignette = Node(camera, "Vignette", true, typeof(MeshRenderer), typeof(ControlVignette)).GetComponent<ControlVignette>();
+		vignette.m_vignetteFix = Node(vignette.transform, "VignetteFix", true, typeof(MeshRenderer)).gameObject;
+		vignette.m_animations = new[] { new VignetteAnim { m_scale = AnimationCurve.Linear(0f, 1f, 1f, 1f), m_alpha = AnimationCurve.Linear(0f, 1f, 1f, 0f) } };
 	}
 
 	/// <summary>A pick-up on the bonus layer, which the player passes through, with its "Visual" child.</summary>

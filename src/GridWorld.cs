@@ -261,6 +261,13 @@ public class GridWorld : MonoBehaviour
 		SelectCurrentLevel();
 		CreateCurrentLevel();
 
+		// the level opens behind the vignette, whose first animation spends a use of the suit
+		ControlVignette vignette = (ControlVignette)FindObjectOfType(typeof(ControlVignette));
+		if (vignette)
+		{
+			vignette.PlayVignette(0, false);
+		}
+
 		m_waterSim = gameObject.GetComponent<WaterSim>();
 		if (m_waterSim && !m_waterSim.StartWater(this))
 		{

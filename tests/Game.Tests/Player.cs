@@ -19,6 +19,7 @@ public static class Player
 		typeof(SaveGame).GetField("m_firstLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 		SignInManager.hasShowSignIn = false;
 		UIManagerMain.m_startState = GameState.Start;
+		SuitChoosePanel.suitIndex = 0;
 		Scenes.Start();
 	}
 
