@@ -67,7 +67,7 @@ public static class Program
 			case "scene":
 				System.Console.WriteLine("scene " + Application.loadedLevel + " \"" + Application.loadedLevelName + "\"");
 				foreach (GameObject root in Engine.Roots)
-					System.Console.WriteLine("  " + root.name + (root.activeSelf ? "" : " (inactive)") + ": "
+					System.Console.WriteLine("  " + root.name + (root.activeSelf ? "" : " (inactive)") + " at " + root.transform.position + ": "
 						+ string.Join(", ", root.GetComponents<Component>().Select(c => c.GetType().Name)));
 				break;
 			case "load":

@@ -23,6 +23,7 @@ public static partial class Scenes
 		Engine.SceneBuilder = Build;
 		Resources.PrefabBuilder = Resource;
 		Physics.IgnoreLayerCollision(LayerPlayer, LayerBonus);
+		Physics.IgnoreLayerCollision(LayerPlayer, LayerEnemy);
 		Engine.LoadSceneNow(0);
 	}
 
@@ -192,15 +193,15 @@ public static partial class Scenes
 		grid.m_cubeStatic = Tile("CubeStatic");
 		grid.m_cubeEarth = Tile("CubeEarth");
 		grid.m_cubeStone = Tile("CubeStone");
-		grid.m_cubeBoulder = Tile("CubeBoulder");
-		grid.m_cubeCrate = Tile("CubeCrate");
-		grid.m_cubeCrystal = Tile("CubeCrystal");
-		grid.m_cubeSponge = Tile("CubeSponge");
-		grid.m_cubeIce = Tile("CubeIce");
-		grid.m_cubeIcePlayer = Tile("CubeIcePlayer");
-		grid.m_cubeFrozenWater = Tile("CubeFrozenWater");
-		grid.m_cubeDrum = Tile("CubeDrum");
-		grid.m_cubeDrain = Tile("CubeDrain");
+		grid.m_cubeBoulder = Tile("CubeBoulder", typeof(ControlStone));
+		grid.m_cubeCrate = Tile("CubeCrate", typeof(ControlStone));
+		grid.m_cubeCrystal = Tile("CubeCrystal", typeof(ControlStone));
+		grid.m_cubeSponge = Tile("CubeSponge", typeof(ControlSponge));
+		grid.m_cubeIce = Tile("CubeIce", typeof(ControlStone));
+		grid.m_cubeIcePlayer = Tile("CubeIcePlayer", typeof(ControlStone));
+		grid.m_cubeFrozenWater = Tile("CubeFrozenWater", typeof(ControlFrozenWater));
+		grid.m_cubeDrum = Tile("CubeDrum", typeof(ControlDrum));
+		grid.m_cubeDrain = Tile("CubeDrain", typeof(ControlDrain));
 		grid.m_cubeBonus = Tile("CubeBonus");
 		grid.m_cubeSpikesUp = Tile("CubeSpikesUp");
 		grid.m_cubeSpikesDown = Tile("CubeSpikesDown");
@@ -232,6 +233,7 @@ public static partial class Scenes
 		Child(sarcophagus.m_prefab, "Enemy_MangoMummy_SarcFront", typeof(BoxCollider), typeof(AnimDeath));
 		Child(sarcophagus.m_prefab, "Enemy_MangoMummy_SarcBack", typeof(AnimDeath));
 		Child(sarcophagus.m_prefab, "Particle_DustSarcophagus", typeof(ParticleSystem));
+		Powers(grid);
 	}
 
 	/// <summary>A pick-up on the bonus layer, which the player passes through, with its "Visual" child.</summary>
@@ -243,7 +245,8 @@ public static partial class Scenes
 	}
 
 	// the layers that the code's masks test: terrain 0, 21 and 22 (the player's ground rays), enemies 8, the player 10;
-	// pick-ups lie on a layer of their own that does not collide with the player
+	// pick-ups lie on a layer of their own that does not collide with the player; the player and the enemies pass into
+	// each other, and meet by the enemies' own contact test (a stomp from above, or the player's death)
 	const int LayerTerrain = 0, LayerEnemy = 8, LayerPlayer = 10, LayerBonus = 14, LayerPlat = 21, LayerCloud = 22;
 
 	/// <summary>A named scene object under another, inactive where the code switches it on.</summary>
@@ -282,6 +285,7 @@ public static partial class Scenes
 			prefab = Prefab(path.Substring("Suits/".Length), LayerPlayer, typeof(ControlPlayer), typeof(Rigidbody), typeof(SphereCollider));
 			prefab.GetComponent<SphereCollider>().radius = prefab.GetComponent<ControlPlayer>().m_damageHitRadius;
 			Child(prefab, "Visual", typeof(Animation));
+			SuitPowers(prefab.GetComponent<ControlPlayer>(), path.EndsWith("Super"));
 		}
 		else if (path == "Fly/GameScreenLogic") prefab = Prefab("GameScreenLogic", LayerTerrain, typeof(GameScreenLogic));
 		return prefab?.gameObject;

@@ -449,6 +449,12 @@ public class GridWorld : MonoBehaviour
 			}
 		}
 
+		// each teleport finds its pair once all of them stand
+		foreach (ControlTeleport tele in m_teleInstances)
+		{
+			tele.LinkTeleports();
+		}
+
 		// entities, stars numbered as LevelData lists them
 		int starNum = 0;
 		for (int y = 0; y < m_gridH && entities != null; y++)
@@ -642,7 +648,13 @@ public class GridWorld : MonoBehaviour
 			case EntityType.ent_plat:
 				m_platInstances.Add(ent.GetComponent<ControlPlat>());
 				return ent;
+			case EntityType.ent_trap_saw:
+				InitTrapSaw(ent.GetComponent<ControlTrapSaw>(), gridPos);
+				break;
 			case EntityType.ent_cloud:
+				// the ia marker under the cloud gives its way, as for the platforms
+				int mark = LayerTile(g_AllLevels.GetSelLevel().GetIALayer(), gridPos.x, gridPos.y);
+				ent.GetComponent<ControlCloud>().InitCloud(mark == (int)EntityType.switch_right ? 1 : mark == (int)EntityType.switch_left ? -1 : (int?)null);
 				m_cloudInstances.Add(ent.GetComponent<ControlCloud>());
 				return ent;
 			case EntityType.ent_boss:
@@ -652,6 +664,24 @@ public class GridWorld : MonoBehaviour
 		}
 		OptimizerAdd(ent.gameObject);
 		return ent;
+	}
+
+	// a saw sits on the side of its cell that a tile holds (the floor first) and runs round the tiles
+	// clockwise, or counter-clockwise where its ia marker points left
+	void InitTrapSaw(ControlTrapSaw saw, GridPos gridPos)
+	{
+		TrapSide[] sides = { TrapSide.Bottom, TrapSide.Left, TrapSide.Top, TrapSide.Right };
+		Vector3[] offsets = { Vector3.down, Vector3.left, Vector3.up, Vector3.right };
+		int mark = LayerTile(g_AllLevels.GetSelLevel().GetIALayer(), gridPos.x, gridPos.y);
+		for (int i = 0; i < sides.Length; i++)
+		{
+			if (GetTile(new GridPos(saw.transform.position + offsets[i])) != null)
+			{
+				saw.InitSaw(mark == (int)EntityType.switch_left ? TrapRot.CounterClockWise : TrapRot.ClockWise, sides[i]);
+				saw.transform.position += offsets[i] * 0.5f;
+				return;
+			}
+		}
 	}
 
 	void SpawnNewBonuses()

@@ -192,17 +192,17 @@ namespace UnityEngine
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
 			{
 				Time.BeginFixed();
-				foreach (Component c in Live()) Call(c, "FixedUpdate");
+				foreach (Component c in Live()) if (StillLive(c)) Call(c, "FixedUpdate");
 				Physics.Step(Time.fixedDeltaTime);
 				Time.EndFixed();
 				StartPending();
 			}
-			foreach (Component c in Live()) Call(c, "Update");
+			foreach (Component c in Live()) if (StillLive(c)) Call(c, "Update");
 			foreach (Component c in s_components.ToList())
 				if (c is ITicking t && !c.m_destroyed && c.gameObject.activeInHierarchy) t.Tick(Time.deltaTime);
 			RunInvokes();
 			RunCoroutines();
-			foreach (Component c in Live()) Call(c, "LateUpdate");
+			foreach (Component c in Live()) if (StillLive(c)) Call(c, "LateUpdate");
 			Input.EndFrame();
 			RunDestroys();
 			AdvanceAsync();
@@ -225,6 +225,9 @@ namespace UnityEngine
 			}
 			return list;
 		}
+
+		// as in Unity, a script switched off or deactivated earlier in the same loop is not called
+		static bool StillLive(Component c) { return ((Behaviour)c).enabled && c.gameObject.activeInHierarchy; }
 
 		static void StartPending()
 		{

@@ -7,6 +7,7 @@ public class LevelTests
 	{
 		Player.Start();
 		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu));
+		g_AllLevels.SetSelLevelIndex(0);
 		Engine.LoadSceneNow(g_Globals.m_sceneGameBase);
 		Engine.Frame();
 		return Camera.main.GetComponent<GridWorld>();
