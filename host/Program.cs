@@ -173,6 +173,9 @@ public static class Program
 	{
 		foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
 			System.Console.WriteLine(Path(label.transform) + ": " + label.text);
+		// a boss's energy bar, which has no text
+		foreach (UIComponentBoss boss in Object.FindObjectsOfType<UIComponentBoss>())
+			System.Console.WriteLine(Path(boss.m_hitPointsBar.transform) + ": " + boss.hitPoints + "/" + boss.maxHitPoints + " (fill " + boss.m_hitPointsBar.fillAmount.ToString("0.##") + ")");
 	}
 
 	static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }

@@ -81,6 +81,7 @@ public static partial class Scenes
 				{
 					Level(camera, typeof(GridWorld), typeof(UIManagerInGame));
 					Vignette(camera.transform);
+					Bosses(camera.GetComponent<GridWorld>(), index - 1);
 				}
 				break;
 		}

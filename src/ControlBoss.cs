@@ -52,9 +52,10 @@ public class ControlBoss : ControlBase
 		RestrictPlayerFlight(-1);
 	}
 
+	// the player was killed: the fight stops, and starts again (InitBoss) when the player comes back to its start
 	public virtual void PlayerHit()
 	{
-		m_curEnergy = m_maxEnergy;
+		m_world.m_inBossFight = false;
 		SetVunerableFX(false);
 	}
 

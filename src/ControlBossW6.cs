@@ -116,6 +116,11 @@ public class ControlBossW6 : ControlBoss
 	{
 		base.InitBoss();
 		m_sequenceNum = 0;
+		// A fight that ended with the player's death in DoSwitch left its doors closed; the new one opens them.
+		foreach (ControlBossW6Attack attackPoint in m_attackDoors)
+		{
+			attackPoint.m_opened = true;
+		}
 		EnterBossState(BossState.Cutscene);
 	}
 	public override void FinishBoss()

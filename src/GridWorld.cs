@@ -212,6 +212,7 @@ public class GridWorld : MonoBehaviour
 	public CutsceneState m_cutsceneState = CutsceneState.None;
 	[HideInInspector]
 	public float m_cutsceneCurTime = 0f;
+	int m_bossFightRow = -1;
 
 	[HideInInspector]
 	public List<NewBonus> m_newBonuses = new List<NewBonus>();
@@ -1139,6 +1140,7 @@ public class GridWorld : MonoBehaviour
 			return false;
 		}
 		m_inBossFight = true;
+		m_bossFightRow = m_playerInstance != null ? new GridPos(m_playerInstance.transform.position).y : -1;
 		if (m_sound)
 		{
 			m_sound.m_songType = SongType.Boss;
@@ -1154,6 +1156,15 @@ public class GridWorld : MonoBehaviour
 		if (m_bossFight != null && m_inBossFight)
 		{
 			m_bossFight.SendMessage("ContinueBossFight", SendMessageOptions.DontRequireReceiver);
+			// the bar that the player's death hid comes back
+			m_userInterface.SendMessage("ShowBossHUD", SendMessageOptions.DontRequireReceiver);
+			// a fight start further down the level opens the boss's next part with its intro
+			int row = m_playerInstance != null ? new GridPos(m_playerInstance.transform.position).y : m_bossFightRow;
+			if (row != m_bossFightRow && m_cutsceneState == CutsceneState.None)
+			{
+				m_bossFightRow = row;
+				EnterCutsceneState(CutsceneState.C4_WaitPlayer);
+			}
 		}
 	}
 

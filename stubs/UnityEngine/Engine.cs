@@ -557,6 +557,8 @@ namespace UnityEngine
 			}
 		}
 
+		static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
 		static object CopyValue(object v, Dictionary<object, object> map)
 		{
 			if (v == null) return null;
@@ -571,6 +573,14 @@ namespace UnityEngine
 			{
 				var copy = (IList)Activator.CreateInstance(v.GetType());
 				foreach (object x in list) copy.Add(CopyValue(x, map));
+				return copy;
+			}
+			// a serializable class of the game is serialized with its owner: the copy gets its own, its references remapped
+			Type type = v.GetType();
+			if (type.IsClass && type.Assembly != typeof(object).Assembly && type.IsDefined(typeof(SerializableAttribute), false))
+			{
+				object copy = s_memberwiseClone.Invoke(v, null);
+				foreach (FieldInfo f in GameFields(type).Where(Serialized)) f.SetValue(copy, CopyValue(f.GetValue(v), map));
 				return copy;
 			}
 			return v;

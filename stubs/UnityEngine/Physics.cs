@@ -223,7 +223,7 @@ namespace UnityEngine
 				{
 					if (a == b || a.attachedRigidbody == b.attachedRigidbody || Ignored(a, b)) continue;
 					var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
-					if (now.Contains(pair) || !a.bounds.Intersects(b.bounds)) continue;
+					if (now.Contains(pair) || !Touching(a, b)) continue;
 					now.Add(pair);
 					Notify(pair, s_touching.Contains(pair) ? "Stay" : "Enter");
 				}
@@ -231,6 +231,14 @@ namespace UnityEngine
 				if (!now.Contains(pair) && pair.Item1 != null && pair.Item2 != null && pair.Item1.gameObject.activeInHierarchy && pair.Item2.gameObject.activeInHierarchy)
 					Notify(pair, "Exit");
 			s_touching = now;
+		}
+
+		/// <summary>Whether two colliders meet; a body pushed back out of a solid collider is still in contact with it.</summary>
+		static bool Touching(Collider a, Collider b)
+		{
+			Bounds ab = a.bounds;
+			if (!a.isTrigger && !b.isTrigger) ab = new Bounds(ab.center, ab.size + Vector3.one * 0.002f);
+			return ab.Intersects(b.bounds);
 		}
 
 		/// <summary>Pushes a moving body out of the solid colliders it overlaps, the largest overlap first.</summary>
