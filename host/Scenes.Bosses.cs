@@ -71,18 +71,6 @@ public static partial class Scenes
 		return boss;
 	}
 
-	/// <summary>A trigger part that meets the player (the layer that rays pass through), its contacts handed up
-	/// to the boss by name (OnTriggerEnter_NAME...), or, with a control, to that control.</summary>
-	static Transform Zone(Transform parent, string name, Vector3 center, Vector3 size, params System.Type[] components)
-	{
-		var box = Child(parent, name, new[] { typeof(BoxCollider) }.Concat(components.Length > 0 ? components : new[] { typeof(TriggerForward) }).ToArray()).GetComponent<BoxCollider>();
-		box.gameObject.layer = LayerIgnoreRaycast;
-		box.isTrigger = true;
-		box.center = center;
-		box.size = size;
-		return box.transform;
-	}
-
 	// W3: three tentacles under the floor, each rising where the player stands after a warning; the top of a
 	// raised tentacle is a weak point that the player lands on
 	static ControlBoss BossW3()
@@ -94,14 +82,14 @@ public static partial class Scenes
 		{
 			var tentacle = new Tentacle { m_slideMinX = t.Item2, m_slideMaxX = t.Item3, m_useGlobalSlide = t.Item4, m_attackMinY = -1.5f, m_attackMaxX = 0.45f };
 			// the tentacle watches the cells above it, and is looked up by its name
-			tentacle.m_tentacle = Zone(boss.transform, t.Item1, new Vector3(0f, 2f, 0f), new Vector3(0.8f, 1.5f, 1f));
+			tentacle.m_tentacle = Part(boss.transform, t.Item1, new Vector3(0f, 2f, 0f), new Vector3(0.8f, 1.5f, 1f));
 			tentacle.m_arm = Child(tentacle.m_tentacle, "Arm", typeof(MeshRenderer));
 			string side = t.Item1.Substring(t.Item1.Length - 1);
 			// its top: solid under the player's feet, and a shot there hits the boss
 			Transform top = Child(tentacle.m_arm, "WeakPointPlayer_" + side, typeof(ControlBossW3WeakPoint), typeof(BoxCollider), typeof(TriggerForward));
 			top.gameObject.layer = LayerTerrain;
 			top.localPosition = new Vector3(0f, 0.55f, 0f);
-			Zone(tentacle.m_arm, "PlayerHit_" + t.Item1, new Vector3(0f, 0.55f, 0f), new Vector3(0.9f, 1.1f, 1f));
+			Part(tentacle.m_arm, "PlayerHit_" + t.Item1, new Vector3(0f, 0.55f, 0f), new Vector3(0.9f, 1.1f, 1f));
 			tentacle.m_debris = Child(boss.transform, "Debris");
 			tentacle.m_debrisFXPosition = Child(boss.transform, "DebrisFX");
 			tentacle.m_debrisSignalFX = Child(tentacle.m_tentacle, "Signal", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
@@ -121,7 +109,7 @@ public static partial class Scenes
 		boss.m_trailPrefab = Prefab("BossW4Trail", LayerEnemy);
 		foreach (string part in new[] { "W04_Boss_Body", "W04_Boss_Tail" }) Child(Child(boss.m_trailPrefab, part), "Model", typeof(Animation));
 		// the body kills what it touches
-		Zone(boss.m_trailPrefab, "PlayerHit", Vector3.zero, Vector3.one * 0.6f);
+		Part(boss.m_trailPrefab, "PlayerHit", Vector3.zero, Vector3.one * 0.6f);
 		boss.m_trailFxPrefab = Prefab("BossW4TrailFX", LayerTerrain, typeof(ParticleSystem));
 		return boss;
 	}
@@ -157,17 +145,17 @@ public static partial class Scenes
 		// between two doors stays clear of them; the fifth door is a lid that closes over the head's hole, under the
 		// feet of the player who waits at a button beside it
 		boss.m_head.localPosition = Vector3.down * 1.3f;
-		Zone(boss.m_head, "HeadHit", new Vector3(0f, 0.2f, 0f), new Vector3(0.6f, 0.6f, 1f), typeof(ControlBossW6WeakPoint)).GetComponent<ControlBossW6WeakPoint>().m_type = ControlBossW6.HitPointType.HeadHit;
+		Part(boss.m_head, "HeadHit", new Vector3(0f, 0.2f, 0f), new Vector3(0.6f, 0.6f, 1f), typeof(ControlBossW6WeakPoint)).GetComponent<ControlBossW6WeakPoint>().m_type = ControlBossW6.HitPointType.HeadHit;
 		boss.m_buttons = Enumerable.Range(0, colours).Select(i =>
 		{
-			var button = Zone(boss.transform, "Button" + (ControlBossW6.HitPointType)i, new Vector3(0f, 1.5f, 0f), new Vector3(0.8f, 0.6f, 1f), typeof(ControlBossW6WeakPoint)).GetComponent<ControlBossW6WeakPoint>();
+			var button = Part(boss.transform, "Button" + (ControlBossW6.HitPointType)i, new Vector3(0f, 1.5f, 0f), new Vector3(0.8f, 0.6f, 1f), typeof(ControlBossW6WeakPoint)).GetComponent<ControlBossW6WeakPoint>();
 			button.transform.localPosition = new Vector3(i * 2 - 3, 0f, 0f);
 			button.m_type = (ControlBossW6.HitPointType)i;
 			return button;
 		}).ToArray();
 		boss.m_attackDoors = Enumerable.Range(0, colours + 1).Select(i =>
 		{
-			var door = Zone(boss.transform, "Door" + (ControlBossW6.HitPointType)i, Vector3.zero, new Vector3(i < colours ? 0.5f : 0.9f, 1f, 1f), typeof(ControlBossW6Attack)).GetComponent<ControlBossW6Attack>();
+			var door = Part(boss.transform, "Door" + (ControlBossW6.HitPointType)i, Vector3.zero, new Vector3(i < colours ? 0.5f : 0.9f, 1f, 1f), typeof(ControlBossW6Attack)).GetComponent<ControlBossW6Attack>();
 			door.transform.localPosition = i < colours ? new Vector3(i * 2 - 3, 0f, 0f) : new Vector3(0f, -1.1f, 0f);
 			door.m_type = (ControlBossW6.HitPointType)i;
 			door.m_openDeltaPos = Vector3.down * 3f;

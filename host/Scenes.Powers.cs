@@ -103,15 +103,16 @@ public static partial class Scenes
 		return shot;
 	}
 
-	/// <summary>A trigger part of an entity, named after the message that it hands up (OnTriggerEnter_NAME...), on the
-	/// layer that rays pass through and that meets the player.</summary>
-	static void Part(Transform entity, string name, Vector3 center, Vector3 size)
+	/// <summary>A trigger part of an entity, on the layer that rays pass through and that meets the player: named after
+	/// the message that it hands up (OnTriggerEnter_NAME...), or, with a control, handing its contacts to that control.</summary>
+	static Transform Part(Transform entity, string name, Vector3 center, Vector3 size, params System.Type[] components)
 	{
-		var box = Child(entity, name, typeof(BoxCollider), typeof(TriggerForward)).GetComponent<BoxCollider>();
+		var box = Child(entity, name, new[] { typeof(BoxCollider) }.Concat(components.Length > 0 ? components : new[] { typeof(TriggerForward) }).ToArray()).GetComponent<BoxCollider>();
 		box.gameObject.layer = LayerIgnoreRaycast;
 		box.isTrigger = true;
 		box.center = center;
 		box.size = size;
+		return box.transform;
 	}
 
 	/// <summary>What a suit's player prefab holds for its powers: the lightning plane of the electric bolt, the four

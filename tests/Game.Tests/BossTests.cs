@@ -62,6 +62,17 @@ public class BossTests
 		Input.Release(key);
 	}
 
+	/// <summary>Shoots (the arrow) once a half second, at most that many times, until the boss is dead; the player lives.</summary>
+	void Shoot(int shots)
+	{
+		for (int shot = 0; m_boss && m_boss.m_curEnergy > 0 && shot < shots; shot++)
+		{
+			Hold(KeyCode.UpArrow, 3);
+			Run(() => !m_boss, 27);
+			Assert.False(Player.m_isDead);
+		}
+	}
+
 	bool Landed() { return Player && Player.m_onGround; }
 
 	/// <summary>One hit: the energy is one less afterwards, and the bar shows it.</summary>
@@ -154,31 +165,21 @@ public class BossTests
 	[Fact]
 	public void World4TheSnakeIsShotFromTheNicheItCannotEnter()
 	{
-		var boss = (ControlBossW4)Start(4, Gadget.Arrow);
+		Assert.IsType<ControlBossW4>(Start(4, Gadget.Arrow));
 		// down the shaft under the start into the niche in the room's wall, facing the room
 		Assert.True(Run(() => Landed() && Player.transform.position.y < -3.5f, 200));
 		Fighting(4);
-		for (int shot = 0; boss && boss.m_curEnergy > 0 && shot < 200; shot++)
-		{
-			Hold(KeyCode.UpArrow, 3);
-			Run(() => !boss, 27);
-			Assert.False(Player.m_isDead);
-		}
+		Shoot(200);
 		Won(4, 2f);
 	}
 
 	[Fact]
 	public void World5TheHeadThatComesOutOfTheFloorIsShot()
 	{
-		var boss = (ControlBossW5)Start(5, Gadget.Arrow);
+		Assert.IsType<ControlBossW5>(Start(5, Gadget.Arrow));
 		WalkTo(-2f);
 		Fighting(5);
-		for (int shot = 0; boss && boss.m_curEnergy > 0 && shot < 300; shot++)
-		{
-			Hold(KeyCode.UpArrow, 3);
-			Run(() => !boss, 27);
-			Assert.False(Player.m_isDead);
-		}
+		Shoot(300);
 		Won(5, 3f);
 	}
 
@@ -230,15 +231,10 @@ public class BossTests
 	[Fact]
 	public void World7TheHeadThatRisesOutOfTheLavaIsShotFromTheGalleryOverIt()
 	{
-		var boss = (ControlBossW7)Start(7, Gadget.Arrow);
+		Assert.IsType<ControlBossW7>(Start(7, Gadget.Arrow));
 		WalkTo(-2f);
 		Fighting(7);
-		for (int shot = 0; boss && boss.m_curEnergy > 0 && shot < 600; shot++)
-		{
-			Hold(KeyCode.UpArrow, 3);
-			Run(() => !boss, 27);
-			Assert.False(Player.m_isDead);
-		}
+		Shoot(600);
 		Won(7, 2f);
 	}
 
