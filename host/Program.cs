@@ -87,11 +87,16 @@ public static class Program
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
 
+	/// <summary>The native side's answers and the grants that only they reach: only a test's own call plays them.</summary>
+	static readonly string[] NativeAnswers = { "BuySuccess", "BuyDiamond", "FirstPayAwardFunction", "TimeLimitAwardFunction", "SDKBuyCallBack", "TimeLimitAwardBuySuccess", "onGiftCallback", "VideoFinished" };
+
 	/// <summary>What a tapped button does (NGUI's UIButtonMessage): the message to the first active
-	/// component of the type. A GameObject parameter takes the scene's object named ARG, the tapped
-	/// button; another parameter takes ARG parsed to its type.</summary>
-	static void Send(string typeName, string method, string arg)
+	/// component of the type. A GameObject parameter takes the scene's active object named ARG, the
+	/// tapped button; another parameter takes ARG parsed to its type.</summary>
+	public static void Send(string typeName, string method, string arg)
 	{
+		if (NativeAnswers.Contains(method)) { System.Console.WriteLine(method + " is the native side's answer (billing, CD key, video ad): no tap gives it"); return; }
+		if (method.StartsWith("OnCheatCode") && !Debug.isDebugBuild) { System.Console.WriteLine("cheat codes work only in a development build (" + Debug.DebugBuildSetting + "=1)"); return; }
 		Type type = Engine.FindType(typeName);
 		Component target = type == null ? null : Object.FindObjectsOfType(type).Cast<Component>().FirstOrDefault();
 		if (target == null) { System.Console.WriteLine("no active " + typeName); return; }
@@ -101,7 +106,7 @@ public static class Program
 		if (param == typeof(GameObject))
 		{
 			value = Named(arg);
-			if (value == null) { System.Console.WriteLine("no object named " + arg); return; }
+			if (value == null) { System.Console.WriteLine("no active object named " + arg); return; }
 		}
 		else if (param != null && param.IsEnum) value = Enum.Parse(param, arg, true);
 		else if (param != null && param != typeof(string) && param != typeof(object)) value = Convert.ChangeType(arg, param, System.Globalization.CultureInfo.InvariantCulture);
@@ -167,7 +172,7 @@ public static class Program
 		Engine.Frame();
 	}
 
-	static GameObject Named(string name) { return Engine.Objects.OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault(o => o.name == name); }
+	static GameObject Named(string name) { return Engine.Objects.FirstOrDefault(o => o.activeInHierarchy && o.name == name); }
 
 	static void Look()
 	{

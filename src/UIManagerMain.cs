@@ -201,16 +201,20 @@ public class UIManagerMain : UIManager
 
 	/// <summary>
 	/// Level buttons are named "ButtonLevel" and the level number of the selected world, as
-	/// "ButtonLevel03". An unlocked level goes on to the suit choice.
+	/// "ButtonLevel03". An unlocked level goes on to the suit choice; a locked one leaves the selection.
 	/// </summary>
 	public void ButtonLevel(GameObject sender)
 	{
 		int levelNum = int.Parse(sender.name.Substring("ButtonLevel".Length));
+		int selected = g_AllWorlds.GetSelLevelNum();
 		if (!g_AllWorlds.SetSelLevelNum(levelNum))
 			return;
 
 		if (!g_SaveData.m_curPlayer.GetLevel(g_AllLevels.GetSelLevelIndex()).IsUnlocked())
+		{
+			g_AllWorlds.SetSelLevelNum(selected);
 			return;
+		}
 
 		g_AllLevels.SetGameMode(GameMode.Story);
 		EnterGameState(GameState.ChooseSuit);
@@ -222,8 +226,6 @@ public class UIManagerMain : UIManager
 	/// </summary>
 	public void ButtonStartLevel()
 	{
-		g_Globals.m_lastGadgetSelected = SuitChoosePanel.suitIndex;
-		g_Globals.m_gadget = (Gadget)SuitChoosePanel.suitIndex;
 		if (g_SaveData.m_game.GetLives() < 1)
 		{
 			ButtonMapRefillLives();
@@ -238,6 +240,8 @@ public class UIManagerMain : UIManager
 			return;
 		}
 
+		g_Globals.m_lastGadgetSelected = SuitChoosePanel.suitIndex;
+		g_Globals.m_gadget = (Gadget)SuitChoosePanel.suitIndex;
 		GridWorld.ResetGameCounters();
 		Application.LoadLevel(g_Globals.m_sceneGameBase + g_AllWorlds.GetSelWorldNum() - 1);
 	}
@@ -338,11 +342,15 @@ public class UIManagerMain : UIManager
 	}
 
 	/// <summary>
-	/// The XP button of an unread achievement's tab: the achievement is read and gives its XP.
+	/// The XP button of an unread achievement's tab: the achievement is read and gives its XP; a
+	/// read or locked one gives nothing.
 	/// </summary>
 	public void ButtonAchievementRead(GameObject sender)
 	{
-		g_SaveData.m_curPlayer.GetAchievements().MarkAsRead((Achievement)NGUITools.FindInParents<AchievementTab>(sender).m_achievementIndex);
+		Achievement achievement = (Achievement)NGUITools.FindInParents<AchievementTab>(sender).m_achievementIndex;
+		if (!g_SaveData.m_curPlayer.GetAchievements().IsUnread(achievement))
+			return;
+		g_SaveData.m_curPlayer.GetAchievements().MarkAsRead(achievement);
 		m_expBarNotification.GiveXP(g_Globals.m_xpAchievement, m_isExpBarNotificationVisible);
 		g_SaveData.Save();
 		RefreshAchievements();

@@ -157,6 +157,9 @@ public class MenuRewardTests
 		Assert.Equal(xp + g_Globals.m_xpAchievement, g_SaveData.m_curPlayer.GetXP());
 		tab = menu.m_achievementList.GetComponentsInChildren<AchievementTab>().Single(t => t.m_achievementIndex == (int)Achievement.LEVEL_NO_DAMAGE);
 		Assert.Equal(AchievementTabState.Unlocked, tab.m_state);
+		// a read achievement gives no more XP
+		menu.ButtonAchievementRead(tab.m_xpButton.gameObject);
+		Assert.Equal(xp + g_Globals.m_xpAchievement, g_SaveData.m_curPlayer.GetXP());
 	}
 
 	[Fact]

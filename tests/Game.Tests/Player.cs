@@ -20,6 +20,7 @@ public static class Player
 		SignInManager.hasShowSignIn = false;
 		UIManagerMain.m_startState = GameState.Start;
 		SuitChoosePanel.suitIndex = 0;
+		g_Globals.m_gadget = Gadget.Arrow;
 		Scenes.Start();
 	}
 

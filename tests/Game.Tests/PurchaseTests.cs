@@ -35,4 +35,22 @@ public class PurchaseTests
 		Assert.True(manager.BuySuit(suit));
 		Assert.Equal(5, g_SaveData.m_curPlayer.GetTokens());
 	}
+
+	[Fact]
+	public void ATypedRunTapsOnlyShownButtonsAndPlaysNoNativeAnswerNorACheatInARelease()
+	{
+		Player.Start();
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu && PlayerDiamondManager.Instance.DiamondPriceList.Count > 0));
+		int diamonds = g_SaveData.m_curPlayer.GetTokens();
+
+		Program.Send("PlayerDiamondManager", "BuyDiamond", "5");
+		Program.Send("CDKeyManager", "onGiftCallback", "H100");
+		Program.Send("UIManagerMain", "OnCheatCodeUnlockAll", null);
+		Assert.Equal(diamonds, g_SaveData.m_curPlayer.GetTokens());
+		Assert.False(g_SaveData.m_curPlayer.GetLevel(g_Globals.m_maxLevelsPerWorld).IsUnlocked());
+
+		// the map's level button is hidden on the start screen
+		Program.Send("UIManagerMain", "ButtonLevel", "ButtonLevel01");
+		Assert.Equal(GameState.Start, UIManagerMain.Instance.m_state);
+	}
 }

@@ -81,6 +81,9 @@ public class StoreTests
 		Player.RunUntil(() => false, 2);
 		menu.ButtonWorld(GameObject.Find("ButtonWorld01"));
 		menu.ButtonLevel(GameObject.Find("ButtonLevel01"));
+		// a locked level is not selected
+		menu.ButtonLevel(GameObject.Find("ButtonLevel05"));
+		Assert.Equal(1, g_AllWorlds.GetSelLevelNum());
 		Player.RunUntil(() => false, 5);
 		var panel = Object.FindObjectOfType<SuitChoosePanel>();
 		Assert.Equal(0, SuitChoosePanel.suitIndex);
@@ -136,6 +139,7 @@ public class StoreTests
 
 		menu.ButtonStartLevel();
 		Assert.Equal(GameState.SuitGift, menu.m_state);
+		Assert.Equal(Gadget.Arrow, g_Globals.m_gadget);
 		// a use, as a gift or a sign-in gives one
 		UIStoreManager.instance.AddSuitCount(Gadget.Wings, 1);
 		menu.ButtonStartLevel();
