@@ -77,7 +77,8 @@ public static class Program
 				Engine.LoadSceneNow(int.Parse(words[1]));
 				break;
 			case "helper":
-				Helper(words[1], words[2], string.Join(" ", words.Skip(3).Where(w => !w.Contains('='))), words.Skip(3).Where(w => w.Contains('=')).ToArray());
+				string[] parts = System.Text.RegularExpressions.Regex.Split(string.Join(" ", words.Skip(3)), " (?=[^ =]+=)");
+				Helper(words[1], words[2], parts[0], parts.Skip(1).ToArray());
 				break;
 			default:
 				System.Console.WriteLine("commands: frames N | send TYPE METHOD [ARG] | key NAME | hold NAME | release NAME | touch X Y [PHASE] | untouch | drag FROM TO | type TEXT | look | scene | load N | helper TYPE METHOD PATH [FIELD=VALUE...] | quit");
@@ -108,18 +109,19 @@ public static class Program
 		target.SendMessage(method, value);
 	}
 
-	/// <summary>The editor's part for its helpers: Add Component of TYPE on the scene object at PATH (its
-	/// inspector values as the editor gives them, or as FIELD=VALUE sets them), then the [ContextMenu]
+	/// <summary>The editor's part for its helpers: the component of TYPE on the scene object at PATH, added the first
+	/// time (its inspector values as the editor gives them, or as FIELD=VALUE sets them; a component field takes
+	/// the one on the scene object at the path VALUE), then the [ContextMenu]
 	/// METHOD run, in the editor's development build; prints what the helper keeps in its list fields.</summary>
 	public static Component Helper(string typeName, string method, string path, string[] settings)
 	{
 		Type type = Engine.FindType(typeName);
-		GameObject target = Engine.Objects.FirstOrDefault(o => Path(o.transform) == path);
+		GameObject target = At(path);
 		if (type == null || target == null) { System.Console.WriteLine(type == null ? "no type " + typeName : "no object at " + path); return null; }
 		var menus = type.GetMethods().Where(m => m.IsDefined(typeof(ContextMenu), false)).ToList();
 		MethodInfo run = menus.FirstOrDefault(m => m.Name == method);
 		if (run == null) { System.Console.WriteLine("context menu of " + typeName + ": " + string.Join(", ", menus.Select(m => m.Name + " (\"" + m.GetCustomAttribute<ContextMenu>().menuItem + "\")"))); return null; }
-		Component helper = target.AddComponent(type);
+		Component helper = target.GetComponent(type) ?? target.AddComponent(type);
 		var fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
 		foreach (FieldInfo f in fields.Where(f => f.GetValue(helper) == null))
 		{
@@ -130,7 +132,7 @@ public static class Program
 		foreach (string[] kv in settings.Select(s => s.Split('=', 2)))
 		{
 			FieldInfo f = type.GetField(kv[0]);
-			f.SetValue(helper, f.FieldType == typeof(string[]) ? kv[1].Split(',', StringSplitOptions.RemoveEmptyEntries) : f.FieldType.IsEnum ? Enum.Parse(f.FieldType, kv[1], true) : Convert.ChangeType(kv[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+			f.SetValue(helper, typeof(Component).IsAssignableFrom(f.FieldType) ? At(kv[1]).GetComponent(f.FieldType) : f.FieldType == typeof(string[]) ? kv[1].Split(',', StringSplitOptions.RemoveEmptyEntries) : f.FieldType.IsEnum ? Enum.Parse(f.FieldType, kv[1], true) : Convert.ChangeType(kv[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
 		}
 		string debugBuild = Environment.GetEnvironmentVariable(Debug.DebugBuildSetting);
 		Environment.SetEnvironmentVariable(Debug.DebugBuildSetting, "1");
@@ -146,6 +148,8 @@ public static class Program
 		}
 		return helper;
 	}
+
+	static GameObject At(string path) { return Engine.Objects.FirstOrDefault(o => Path(o.transform) == path); }
 
 	/// <summary>A finger on the scene object FROM that lifts it (a short move up, as a sticker is picked from
 	/// its list), carries it across to the object TO and lets go there, a frame per step: the UI camera

@@ -58,7 +58,9 @@ public static partial class Scenes
 				break;
 			case 1:
 				camera.AddComponent<AudioSource>();
-				Menu(Root("UI Root", typeof(UIManagerMain)).transform);
+				Transform menu = Root("UI Root", typeof(UIManagerMain)).transform;
+				Menu(menu);
+				Art(menu);
 				break;
 			case 10:
 				camera.AddComponent<SoundMan>();
@@ -121,6 +123,15 @@ public static partial class Scenes
 		MenuChallenges(menu);
 		EndlessMenu(menu);
 		MenuStore(menu);
+	}
+
+	/// <summary>The menu's atlas and font, blank as no art is written: the atlas lists the sprite names that the code gives the
+	/// menu's sprites, and the labels that the table builds are drawn with the font.</summary>
+	static void Art(Transform ui)
+	{
+		Node(ui, "Atlas", true, typeof(UIAtlas)).GetComponent<UIAtlas>().spriteList = new[] { "ButtonOrange", "TabRankingSelf", "DockCounterOrange" }.Select(s => new UIAtlas.Sprite { name = s }).ToList();
+		UIFont font = Node(ui, "Font", true, typeof(UIFont)).GetComponent<UIFont>();
+		foreach (UILabel label in ui.GetComponentsInChildren<UILabel>(true)) label.font = font;
 	}
 
 	/// <summary>The dialogs and bars that every screen's UIManager shows by name.</summary>

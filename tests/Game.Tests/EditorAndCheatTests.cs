@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -48,5 +49,22 @@ public class EditorAndCheatTests
 
 		Assert.NotEmpty(helper.m_labelList);
 		Assert.Equal(root.GetComponentsInChildren<UILabel>(true), helper.m_labelList);
+	}
+
+	[Fact]
+	public void TheHelpersKeepWhatTheyCollectedAndReadTheMenusAtlasAndFont()
+	{
+		Player.Start();
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu));
+
+		var labels = (CollectLabels)Program.Helper("CollectLabels", "CollectSprites", "UI Root", new[] { "m_labelFontConsider=true", "m_labelFont=UI Root/Font" });
+		Assert.Same(labels, Program.Helper("CollectLabels", "SetSymbolStyle", "UI Root", new string[0]));
+		Assert.NotEmpty(labels.m_labelList);
+		Assert.All(labels.m_labelList, l => Assert.Equal(UIFont.SymbolStyle.Colored, l.symbolStyle));
+
+		// the daily sign-in's buttons show the atlas's ButtonOrange
+		Assert.True(Player.RunUntil(() => GameObject.Find("UI Root").GetComponentsInChildren<UISprite>(true).Any(s => s.spriteName == "ButtonOrange")));
+		var atlas = (CheckAtlasUsage)Program.Helper("CheckAtlasUsage", "CollectSprites", "UI Root", new[] { "atlas=UI Root/Atlas" });
+		Assert.Contains(atlas.usageList, u => u.spriteName == "ButtonOrange" && u.count > 0);
 	}
 }
