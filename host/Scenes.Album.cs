@@ -13,13 +13,7 @@ public static partial class Scenes
 	static void Album(GameObject root)
 	{
 		var album = root.GetComponent<UIManagerAlbum>();
-		var camera = root.GetComponent<Camera>();
-		camera.orthographic = true;
-		camera.orthographicSize = 1f;
-		camera.nearClipPlane = -10f;
-		camera.farClipPlane = 10f;
-		Transform ui = root.transform;
-		ui.localScale = Vector3.one * 2f / Screen.height;
+		Transform ui = UICameraRoot(root);
 		Dialogs(ui);
 		foreach (string panel in new[] { "AlbumTutorial", "AlbumPackOpen", "AlbumSwap", "AlbumTopBar", "AlbumDialogError" }) Node(ui, panel, false);
 		Transform notifications = Node(ui, "AlbumNotifications", false);
@@ -58,6 +52,11 @@ public static partial class Scenes
 			Transform cell = Node(album.m_pictureGridSticker, "StickerPicture" + i.ToString("D2"), true, typeof(StickerPicture));
 			cell.GetComponent<StickerPicture>().m_button = AlbumButton(Node(cell, "Button", true, typeof(BoxCollider), typeof(UIButtonMessage)), "ButtonAlbumStickerScreen", 140f);
 		}
+		// a flick turns the page over its cells (pixels -160 to 280 from the screen's middle), above the list; or an arrow beside the page
+		album.m_minY = -160f * ui.localScale.y;
+		album.m_maxY = 280f * ui.localScale.y;
+		album.m_pageNextButton = PageArrow(view, "ButtonPageNext", "ButtonAlbumNext", 320f, root);
+		album.m_pagePrevButton = PageArrow(view, "ButtonPagePrev", "ButtonAlbumPrev", -320f, root);
 		Transform stickers = Node(view, "Stickers", true, typeof(UIDraggablePanel));
 		stickers.localPosition = new Vector3(-560f, -270f, 0f);
 		album.m_userStickersList = Node(stickers, "List", true, typeof(UIGrid), typeof(UICenterOnChild));
@@ -86,6 +85,14 @@ public static partial class Scenes
 		grid.maxPerLine = perLine;
 		grid.cellWidth = grid.cellHeight = cell;
 		return grid;
+	}
+
+	static UIButton PageArrow(Transform view, string name, string message, float x, GameObject album)
+	{
+		Transform arrow = Node(view, name, true, typeof(UIButton), typeof(BoxCollider), typeof(UIButtonMessage));
+		arrow.localPosition = new Vector3(x, 60f, 0f);
+		AlbumButton(arrow, message, 110f).GetComponent<UIButtonMessage>().target = album;
+		return arrow.GetComponent<UIButton>();
 	}
 
 	/// <summary>A square button of NGUI: its collider and the message that a tap sends (the code sets the target).</summary>

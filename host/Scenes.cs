@@ -142,11 +142,19 @@ public static partial class Scenes
 	/// <summary>The in-game UI: its screens, HUD and the arrays that it indexes, sized for the most hearts (3) and the stars of a level (3).</summary>
 	static void InGameUI(UIManagerHUD hud)
 	{
-		Transform ui = hud.transform;
+		Transform ui = UICameraRoot(hud.gameObject);
+		// behind the level, so that its buttons' colliders meet none of the level's bodies
+		ui.position = new Vector3(0f, 0f, 100f);
 		Dialogs(ui);
 		hud.m_suitIcons = Textures(g_Globals.m_maxSuits);
 		Node(Node(ui, "InGameHUD", false), "CircleSmall_dock");
-		foreach (string panel in new[] { "InGameButtons", "InGameHUD_Stars", "InGameHUD_Boss", "InGameTitle", "Settings", "ScreenLevelRankings", "ScreenLevelBonus", "InGameTutorial01", "InGameTutorial02", "InGameTutorial03" })
+		// the touch buttons at the screen's bottom: left and right on its left, dig and action on its right
+		Transform buttons = Node(ui, "InGameButtons", false);
+		hud.m_buttonLeftCollider = TouchButton(hud.m_buttonLeft = Node(buttons, "ButtonLeft").gameObject, -540f);
+		hud.m_buttonRightCollider = TouchButton(hud.m_buttonRight = Node(buttons, "ButtonRight").gameObject, -340f);
+		hud.m_buttonDigCollider = TouchButton(hud.m_buttonDig = Node(buttons, "ButtonDig").gameObject, 340f);
+		hud.m_buttonActionCollider = TouchButton(hud.m_buttonAction = Node(buttons, "ButtonAction").gameObject, 540f);
+		foreach (string panel in new[] { "InGameHUD_Stars", "InGameHUD_Boss", "InGameTitle", "Settings", "ScreenLevelRankings", "ScreenLevelBonus", "InGameTutorial01", "InGameTutorial02", "InGameTutorial03" })
 			Node(ui, panel, false);
 		Transform pause = Node(ui, "InGamePause", false);
 		Node(pause, "CheckboxSFX", true, typeof(UICheckbox));
@@ -172,6 +180,27 @@ public static partial class Scenes
 		Node(sticker, "Yes");
 		Node(sticker, "No");
 		inGame.m_endOfLevelStickerCheck = sticker;
+	}
+
+	/// <summary>A touch button 100 pixels over the screen's bottom and x pixels from its middle, with the collider that ControlPlayer raycasts.</summary>
+	static GameObject TouchButton(GameObject button, float x)
+	{
+		button.transform.localPosition = new Vector3(x, 100f - Screen.height / 2, 0f);
+		var collider = Node(button.transform, "Collider", true, typeof(BoxCollider)).GetComponent<BoxCollider>();
+		collider.size = new Vector3(180f, 180f, 1f);
+		return collider.gameObject;
+	}
+
+	/// <summary>A UI root's camera as NGUI sets one: orthographic, half the screen's height one unit, the root scaled so that a widget's unit is a pixel.</summary>
+	static Transform UICameraRoot(GameObject root)
+	{
+		var camera = root.GetComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 1f;
+		camera.nearClipPlane = -10f;
+		camera.farClipPlane = 10f;
+		root.transform.localScale = Vector3.one * 2f / Screen.height;
+		return root.transform;
 	}
 
 	/// <summary>A star of the HUD or of the results: a checkbox with its "On" and "Background" sprites.</summary>

@@ -14,6 +14,32 @@ public class AlbumTests
 		return UIManagerAlbum.Instance;
 	}
 
+	static void Swipe(float fromX, float toX, float y)
+	{
+		Input.SetTouch(new Vector2(fromX, y));
+		Engine.Frame();
+		Input.SetTouch(new Vector2(toX, y));
+		Engine.Frame();
+		Input.EndTouch();
+	}
+
+	static string FirstCell()
+	{
+		return GameObject.Find("StickerPicture01").GetComponent<StickerPicture>().m_stickerNumberLabel.text;
+	}
+
+	[Fact]
+	public void ASwipeFromRightToLeftAcrossThePageShowsTheNextPageAndBack()
+	{
+		Player.Start();
+		OpenAlbumFromTheMap();
+		Assert.Equal("01", FirstCell());
+		Swipe(800f, 500f, 400f);
+		Assert.True(Player.RunUntil(() => FirstCell() == "10", 30));
+		Swipe(500f, 800f, 400f);
+		Assert.True(Player.RunUntil(() => FirstCell() == "01", 30));
+	}
+
 	[Fact]
 	public void APackBoughtInTheAlbumIsOpenedByASwipeAndBackReturnsToTheMap()
 	{
@@ -32,11 +58,7 @@ public class AlbumTests
 
 		album.SendMessage("ButtonAlbumStickerPack", GameObject.Find("ButtonOpen"));
 		Player.RunUntil(() => false, 5);
-		Input.SetTouch(new Vector2(400f, 300f));
-		Engine.Frame();
-		Input.SetTouch(new Vector2(440f, 300f));
-		Engine.Frame();
-		Input.EndTouch();
+		Swipe(400f, 440f, 300f);
 		Assert.True(Player.RunUntil(() => GameObject.Find("AlbumPackShow") != null, 10));
 		Assert.Equal(3, g_SaveData.m_curPlayer.GetStickerPacksToOpen());
 		Assert.Equal(2, SyncGame.m_stickerPackOpenNewStickers.Count);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -31,5 +32,33 @@ public class LevelTests
 
 		Assert.True(player.transform.position.x > standing.x + 0.5f);
 		Assert.Equal(standing.y, player.transform.position.y, 2);
+	}
+
+	/// <summary>A finger held on a touch button, at its pixels that the README names.</summary>
+	static void Touch(float x, int frames, int after = 30)
+	{
+		Input.SetTouch(new Vector2(x, 100f));
+		Player.RunUntil(() => false, frames);
+		Input.EndTouch();
+		Player.RunUntil(() => false, after);
+	}
+
+	[Fact]
+	public void TheTouchButtonsWalkDigAndUseTheSuitAsTheKeysDo()
+	{
+		GridWorld world = LoadWorld1();
+		Player.RunUntil(() => false, 120);
+		Vector3 standing = world.m_playerInstance.transform.position;
+		Touch(300f, 30);
+		float right = world.m_playerInstance.transform.position.x;
+		Assert.True(right > standing.x + 0.5f);
+		Touch(100f, 30);
+		Assert.True(world.m_playerInstance.transform.position.x < right);
+		Touch(980f, 30, 60);
+		Assert.True(world.m_playerInstance.transform.position.y < standing.y - 1.5f);
+
+		world = PowerTests.Play(1, 3, Gadget.Arrow);
+		Touch(1180f, 2, 0);
+		Assert.True(Player.RunUntil(() => !world.m_entitiesRoot.GetComponentsInChildren<ControlEnemy>().Any(e => e.enabled), 600));
 	}
 }
