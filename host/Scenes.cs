@@ -93,6 +93,25 @@ public static partial class Scenes
 		Dialogs(menu);
 		Node(menu, "Start", false, typeof(ScreenStart));
 
+		// the XP bar of the start, map and endless screens: the bar with the XP and the level, the level-up button in its place, the welcome line, the buttons and the achievements' counter
+		var xp = Node(menu, "ExpBar", true, typeof(UIExpBar)).GetComponent<UIExpBar>();
+		xp.m_expBarType = ExpBarType.Static;
+		xp.m_barPanel = Node(xp.transform, "BarPanel", false);
+		xp.m_expBarSprite = Node(xp.m_barPanel, "Bar", true, typeof(UISprite)).GetComponent<UISprite>();
+		xp.m_expLabel = Node(xp.m_barPanel, "LabelXP", true, typeof(UILabel)).GetComponent<UILabel>();
+		xp.m_levelLabel = Node(xp.m_barPanel, "LabelLevel", true, typeof(UILabel)).GetComponent<UILabel>();
+		xp.m_startPlayerLabel = Node(Node(xp.transform, "Welcome", false), "LabelPlayer", true, typeof(UILabel)).GetComponent<UILabel>();
+		xp.m_startLevelUpButton = Node(xp.transform, "ButtonLevelUp", false);
+		xp.m_startLevelUpLabel = Node(xp.m_startLevelUpButton, "LabelLevelUp", true, typeof(UILabel)).GetComponent<UILabel>();
+		xp.m_startRankingButton = Node(xp.transform, "ButtonRanking", false);
+		xp.m_mapReturnButton = Node(xp.transform, "ButtonMapBack", false);
+		xp.m_mapAchievementsButton = Node(xp.transform, "ButtonAchievements", false);
+		xp.m_counterAchievementsPanel = Node(xp.transform, "CounterAchievements", false);
+		xp.m_counterAchievementsLabel = Node(xp.m_counterAchievementsPanel, "LabelCount", true, typeof(UILabel)).GetComponent<UILabel>();
+		menu.GetComponent<UIManagerMain>().m_expBarStatic = xp;
+		// the bar that the achievements' XP counts up in, on its panel (else the field would take the one above)
+		menu.GetComponent<UIManagerMain>().m_expBarNotification = menu.Find("NotificationBarXP").gameObject.AddComponent<UIExpBar>();
+
 		Transform map = Node(menu, "Map", false);
 		for (int w = 1; w <= g_Globals.m_maxWorlds; w++) Node(map, "ButtonWorld" + w.ToString("D2"));
 		for (int l = 1; l <= g_Globals.m_maxLevelsPerWorld; l++)

@@ -38,6 +38,9 @@ public class UIManagerMain : UIManager
 	public Transform m_achievementList;
 	public GameObject m_achievementTab;
 
+	// The XP bar of the start, map and endless screens (Static).
+	public UIExpBar m_expBarStatic;
+
 	[HideInInspector]
 	public GameState m_state = GameState.Null;
 
@@ -48,6 +51,8 @@ public class UIManagerMain : UIManager
 	public bool IsPageBuy = false;
 
 	private UIWidget m_overlay;
+
+	private bool m_isDialogCDKeyOpen = false;
 
 	void Awake()
 	{
@@ -135,11 +140,19 @@ public class UIManagerMain : UIManager
 		// The panel of the state being left is hidden before m_state is replaced.
 		if (m_state != GameState.Null)
 			SetVisibility(m_state.ToString(), false);
+		SetVisibleExpBarStuff(false);
 
 		m_state = newState;
+		m_expBarStatic.UpdateExpBarStuff();
+		SetVisibleExpBarStuff(true);
 
 		switch (m_state)
 		{
+			case GameState.Map:
+				// A new run has no world chosen yet: the map opens on the first.
+				g_AllWorlds.SetSelWorldNum(Mathf.Max(1, g_AllWorlds.GetSelWorldNum()));
+				RefreshMapLevels();
+				break;
 			case GameState.HelpSuit:
 				if (recommendFromeFail)
 				{
@@ -160,6 +173,19 @@ public class UIManagerMain : UIManager
 
 		if (m_state != GameState.Null)
 			SetVisibility(m_state.ToString(), true);
+	}
+
+	/// <summary>
+	/// The XP bar shows the widgets of the start, map or endless screen, and hides them on leaving it.
+	/// </summary>
+	void SetVisibleExpBarStuff(bool visible)
+	{
+		if (m_state == GameState.Start)
+			m_expBarStatic.SetVisibleStartStuff(visible);
+		else if (m_state == GameState.Map)
+			m_expBarStatic.SetVisibleMapStuff(visible);
+		else if (m_state == GameState.EndlessMode)
+			m_expBarStatic.SetVisibleEndlessStuff(visible);
 	}
 
 	public void ButtonPlay()
@@ -268,10 +294,12 @@ public class UIManagerMain : UIManager
 	}
 
 	/// <summary>
-	/// The level-up plays the bonus stage, which returns to this screen.
+	/// A granted level-up plays the bonus stage, which returns to this screen.
 	/// </summary>
 	public void ButtonLevelUp()
 	{
+		if (!g_SaveData.m_curPlayer.PlayerLevelUpAvail())
+			return;
 		m_levelUpLastGameState = m_state;
 		m_expBarNotification.LevelUp();
 		Application.LoadLevel(g_Globals.m_sceneBonus);
@@ -474,6 +502,7 @@ public class UIManagerMain : UIManager
 
 	public void ButtonCloseDialogCDKeyCallBack()
 	{
+		m_isDialogCDKeyOpen = false;
 		SetVisibility("DialogCDKeyCallBack", false);
 	}
 
@@ -548,7 +577,9 @@ public class UIManagerMain : UIManager
 			return;
 
 		FindTransform("LabelText", dialog).GetComponent<UILabel>().text = text;
-		SetVisibility("DialogCDKeyCallBack", true);
+		if (!m_isDialogCDKeyOpen)
+			SetVisibility("DialogCDKeyCallBack", true);
+		m_isDialogCDKeyOpen = true;
 	}
 
 	public void AudioPause()

@@ -160,6 +160,37 @@ public class MenuRewardTests
 	}
 
 	[Fact]
+	public void TheMapsXPBarShowsTheSavedXPAndTheLevelUpButtonOnlyWhenALevelUpIsGranted()
+	{
+		UIManagerMain menu = Menu();
+		UIExpBar bar = menu.m_expBarStatic;
+		Assert.True(bar.m_startPlayerLabel.gameObject.activeInHierarchy);
+		menu.ButtonPlay();
+		Assert.Equal("1", bar.m_levelLabel.text);
+		Assert.Equal("0 \\xp", bar.m_expLabel.text);
+		Assert.True(bar.m_barPanel.gameObject.activeSelf && !bar.m_startLevelUpButton.gameObject.activeSelf && !bar.m_startPlayerLabel.gameObject.activeInHierarchy);
+		menu.ButtonLevelUp();
+		Player.RunUntil(() => false, 5);
+		Assert.Equal(g_Globals.m_sceneMainMenu, Application.loadedLevel);
+
+		// the cheat's achievements, read: 37 give more than the 36,000 XP of a level-up
+		while (g_SaveData.m_curPlayer.GetAchievements().GetUnreadAchievementList().Count(a => a < Achievement.MAX) < 37) menu.OnCheatCodeAch();
+		menu.ButtonAchievements();
+		foreach (AchievementTab tab in menu.m_achievementList.GetComponentsInChildren<AchievementTab>(true).Where(t => t.m_state == AchievementTabState.Unread).ToArray())
+			menu.ButtonAchievementRead(tab.m_xpButton.gameObject);
+		int xp = g_SaveData.m_curPlayer.GetXP();
+
+		Engine.Quit();
+		menu = Menu(keepData: true);
+		menu.ButtonPlay();
+		bar = menu.m_expBarStatic;
+		Assert.Equal(g_Misc.PointsToString(xp) + " \\xp", bar.m_expLabel.text);
+		Assert.True(bar.m_startLevelUpButton.gameObject.activeSelf && !bar.m_barPanel.gameObject.activeSelf);
+		menu.ButtonLevelUp();
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneBonus));
+	}
+
+	[Fact]
 	public void ALifeSpentAtALevelsStartComesBackInTimeOrForDiamonds()
 	{
 		UIManagerMain menu = Menu();

@@ -161,5 +161,9 @@ public class StoreTests
 		cdKey.onGiftCallback("S_WINGS");
 		Assert.Equal(SuitType.Normal, g_SaveData.m_curPlayer.GetSuitType((int)Gadget.Wings));
 		Assert.Equal("天使装", GameObject.Find("DialogCDKeyCallBack").transform.Find("LabelText").GetComponent<UILabel>().text);
+		// one tap closes the dialog that both gifts showed
+		UIManagerMain.Instance.ButtonCloseDialogCDKeyCallBack();
+		Player.RunUntil(() => false, 2);
+		Assert.Null(GameObject.Find("DialogCDKeyCallBack"));
 	}
 }

@@ -64,6 +64,11 @@ public class StoryTests
 		Assert.Equal(2002, first.GetHighScore());
 		Assert.True(first.HasStar(0) && first.HasStar(2) && !first.HasStar(1));
 		Assert.True(g_SaveData.m_curPlayer.GetLevel(1).IsUnlocked());
+		// the map opens on the first world, with the level's result and the next level open
+		UIManagerMain.Instance.ButtonPlay();
+		Transform map = UIManagerMain.Instance.transform.Find("Map");
+		Assert.Equal("2,002", map.Find("ButtonLevel01/Unlocked/LabelScore").GetComponent<UILabel>().text);
+		Assert.True(map.Find("ButtonLevel02/Unlocked").gameObject.activeSelf && map.Find("ButtonLevel03/Locked").gameObject.activeSelf);
 	}
 
 	[Fact]
