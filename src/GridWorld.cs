@@ -299,7 +299,7 @@ public class GridWorld : MonoBehaviour
 			}
 		}
 
-		if (m_playerInstance && !m_playerInstance.m_isDead)
+		if (m_playerInstance && !m_playerInstance.m_isDead && !m_endOfLevelActivated)
 		{
 			m_distanceCounter = Mathf.Max(m_distanceCounter, m_distanceOffset + new GridPos(m_playerInstance.transform.position).y);
 		}

@@ -385,7 +385,8 @@ public class UIManagerEndless : UIManagerHUD
 				m_endOfLevelScoreLabel.text = string.Empty;
 				m_endOfLevelScoreLabelScale = m_endOfLevelScoreLabel.transform.localScale;
 				m_endOfLevelScoreValueTgt = GridWorld.m_distanceCounter;
-				// the run ends here: its distance is kept when it beats the record
+				// the run ends here: no next round, the world stops counting, and its distance is kept when it beats the record
+				m_world.m_endOfLevelActivated = true;
 				g_SaveData.m_curPlayer.SetEndlessRecord( GridWorld.m_distanceCounter );
 				
 				//xp count up

@@ -262,6 +262,7 @@ public class UIManagerMain : UIManager
 		}
 
 		g_AllLevels.SetGameMode(GameMode.Endless);
+		g_Globals.m_gadget = g_SaveData.m_curPlayer.GetSelectedSuits()[0];
 		GridWorld.ResetGameCounters();
 		GridWorldEndless.m_endlessDifficultyLevel = 0;
 		Application.LoadLevel(g_Globals.m_sceneEndless);

@@ -18,6 +18,16 @@ public class EndlessTests
 		return Camera.main.GetComponent<GridWorld>().m_userInterface.GetComponent<UIManagerEndless>();
 	}
 
+	// a new player's only chosen suit on the endless screen
+	static UIManagerMain Choose(string card)
+	{
+		UIManagerMain menu = Menu();
+		menu.ButtonEndless();
+		Player.RunUntil(() => false, 5);
+		menu.ButtonSuitCard(GameObject.Find(card));
+		return menu;
+	}
+
 	// the spikes at the right of each round's start take the hearts one after the other
 	static void DieAtTheStart(GridWorld world)
 	{
@@ -63,6 +73,33 @@ public class EndlessTests
 		DieAtTheStart(Camera.main.GetComponent<GridWorld>());
 		Assert.True(Player.RunUntil(() => ui.m_endOfLevelScoreLabel.text == "1 m"));
 		Assert.Equal(distance + " m", GameObject.Find("RankingTabSelf(Clone)").GetComponent<EndlessTab>().m_distance.text);
+		Assert.Equal(distance, g_SaveData.m_curPlayer.GetEndlessRecord());
+	}
+
+	[Fact]
+	public void ARunWithOnlyTheBombChosenStartsAsTheBomb()
+	{
+		UIManagerMain menu = Choose("SuitCardBomb");
+		// the suit of the last level played
+		g_Globals.m_gadget = Gadget.Arrow;
+		StartRun(menu);
+		GridWorld world = Camera.main.GetComponent<GridWorld>();
+		Assert.True(Player.RunUntil(() => world.m_playerInstance != null));
+		Assert.Equal("PlayerBomb(Clone)", world.m_playerInstance.name);
+	}
+
+	[Fact]
+	public void ARunEndedFromThePauseWhileThePlayerDigsOnShowsAndSavesOneDistance()
+	{
+		UIManagerEndless ui = StartRun(Choose("SuitCardArrow"));
+		Input.Press(KeyCode.DownArrow);
+		Assert.True(Player.RunUntil(() => GridWorld.m_distanceCounter > 10));
+		ui.SendMessage("ButtonSettings");
+		ui.SendMessage("ButtonPauseEndlessEnd");
+		int distance = GridWorld.m_distanceCounter;
+		Player.RunUntil(() => false, 600);
+		Input.Release(KeyCode.DownArrow);
+		Assert.Equal(distance + " m", ui.m_endOfLevelScoreLabel.text);
 		Assert.Equal(distance, g_SaveData.m_curPlayer.GetEndlessRecord());
 	}
 
