@@ -186,9 +186,9 @@ public static partial class Scenes
 		// it moves itself along its arc
 		boss.m_fireballPrefab.GetComponent<Collider>().isTrigger = true;
 		// its head, where it raises it out of the lava when it rests, level with the gallery over the lava
-		WeakPoint(boss.transform, "Head", typeof(ControlBossW7WeakPoint), 0.45f).localPosition = Vector3.up * 22f;
+		WeakPoint(boss.transform, "Head", typeof(ControlBossW7WeakPoint), 0.45f).localPosition = Vector3.up * 10f;
 		// its star comes out there too
-		boss.m_giveStarPosition.localPosition = new Vector3(1f, 22f, 0f);
+		boss.m_giveStarPosition.localPosition = new Vector3(1f, 10f, 0f);
 		return boss;
 	}
 

@@ -1201,7 +1201,8 @@ public class GridWorld : MonoBehaviour
 	//************************************************************
 	public virtual bool EndOfLevelActivated()
 	{
-		if (m_endOfLevelActivated || m_gameOver)
+		// a boss level's exit opens once the fight is won
+		if (m_endOfLevelActivated || m_gameOver || (m_isBossLevel && !m_bossFightWon))
 		{
 			return false;
 		}

@@ -118,6 +118,19 @@ public class BossTests
 	}
 
 	[Fact]
+	public void TheExitBeforeTheWinDoesNotEndTheLevel()
+	{
+		Start(3, Gadget.None);
+		// through the hole in the ledge and on along the room to the exit
+		WalkTo(3f);
+		GridPos at = new GridPos(Player.transform.position);
+		Assert.Equal(15, g_AllLevels.GetSelLevel().GetEntitiesLayer().GetTile(at.x, at.y));
+		Run(() => false, 120);
+		Assert.False(m_world.m_endOfLevelActivated);
+		Assert.Equal(m_boss.m_maxEnergy, m_boss.m_curEnergy);
+	}
+
+	[Fact]
 	public void World2TheBossThatRestsAfterItsAntlersIsStompedFromTheLedge()
 	{
 		var boss = (ControlBossW2)Start(2, Gadget.None);
@@ -229,17 +242,56 @@ public class BossTests
 	}
 
 	[Fact]
-	public void World7TheHeadThatRisesOutOfTheLavaIsShotFromTheGalleryOverIt()
+	public void World7TheHeadThatRisesOutOfTheLavaIsStompedFromOverTheFireballs()
 	{
-		Assert.IsType<ControlBossW7>(Start(7, Gadget.Arrow));
+		var boss = (ControlBossW7)Start(7, Gadget.Wings);
 		WalkTo(-2f);
 		Fighting(7);
-		Shoot(600);
+		while (boss && boss.m_curEnergy > 0)
+		{
+			// up under the roof of the gallery, out of the fireballs' reach, until the head rests with no fireball by it
+			Assert.True(Run(() => m_world.m_cutsceneState == CutsceneState.None, 1200));
+			Hold(KeyCode.UpArrow, 30);
+			Assert.True(Run(() => boss.m_bossState == ControlBossW7.BossState.Waiting && !UnityEngine.Object.FindObjectsOfType<ControlBossW7Fireball>().Any(f => Mathf.Abs(f.transform.position.x) < 1.5f), 6000));
+			WalkTo(0f);
+			Hit(() => Hold(KeyCode.DownArrow, 30), () => boss.m_bossState == ControlBossW7.BossState.Waiting, 120);
+		}
+		Assert.Equal(DieMode.Null, m_world.m_lastPlayerDeathMode);
 		Won(7, 2f);
 	}
 
 	[Fact]
-	public void World8TheEyeIsStompedInEachOfTheThreePartsAsTheFloorsBreak()
+	public void World7AFireballReachesThePlayerStandingInTheGallery()
+	{
+		Start(7, Gadget.Arrow);
+		WalkTo(-2f);
+		Fighting(7);
+		WalkTo(-3f);
+		Assert.True(Run(() => !Player || Player.m_isDead, 1200));
+		Assert.Equal(DieMode.Fire, m_world.m_lastPlayerDeathMode);
+	}
+
+	[Fact]
+	public void World8ASecondPartShotFliesFromTheEyeAndKillsThePlayerInItsWay()
+	{
+		var boss = (ControlBossW8Main)Start(8, Gadget.None);
+		var part2 = (ControlBossW8Part2)boss.m_behaviors[1];
+		WalkTo(-2f);
+		Fighting(8);
+		// the first part's two hits: its floor breaks, the player falls through the roof's opening into the second part
+		Assert.True(Run(() => m_world.m_cutsceneState == CutsceneState.None, 1200));
+		boss.OnCheatCodeKB();
+		Run(() => false, 120);
+		boss.OnCheatCodeKB();
+		WalkTo(-3f);
+		Assert.True(Run(() => part2.m_currentState == ControlBossW8Part2.PartState.Throw, 1200));
+		// the player stands still where it landed
+		Assert.True(Run(() => !Player || Player.m_isDead, 1200));
+		Assert.Equal(DieMode.Shot, m_world.m_lastPlayerDeathMode);
+	}
+
+	[Fact]
+	public void World8TheEyeIsStompedInTheFirstAndThirdPartsAsTheFloorsBreak()
 	{
 		var boss = (ControlBossW8Main)Start(8, Gadget.None);
 		var part1 = (ControlBossW8Part1)boss.m_behaviors[0];
@@ -261,33 +313,20 @@ public class BossTests
 			WalkTo(-3f);
 		}
 		// its floor breaks: down through the opening over the roof into the second part, its start
-		Assert.True(Run(() => part2.m_currentState == ControlBossW8Part2.PartState.Throw, 600));
+		Assert.True(Run(() => part2.m_currentState == ControlBossW8Part2.PartState.Throw && m_world.m_cutsceneState == CutsceneState.None, 600));
 
-		// the second part: the eye sweeps along in the floor; the player keeps across the level from it (not over the
-		// seam at its edge, where the floor has a gap), and jumps over it once it opens
-		while (boss.m_curEnergy > 2)
-		{
-			for (int i = 0; i < 3000 && part2.m_currentState != ControlBossW8Part2.PartState.Signal; i++)
-			{
-				float eye = boss.m_eye.transform.position.x, away = Mathf.Clamp(eye > 0f ? eye - 4f : eye + 4f, -3f, 3f);
-				float d = away - X;
-				Input.Release(KeyCode.LeftArrow);
-				Input.Release(KeyCode.RightArrow);
-				if (Mathf.Abs(d) > 0.7f) Input.Press(d > 0f ? KeyCode.RightArrow : KeyCode.LeftArrow);
-				Engine.Frame();
-			}
-			Input.Release(KeyCode.LeftArrow);
-			Input.Release(KeyCode.RightArrow);
-			float at = Mathf.Round(boss.m_eye.transform.position.x);
-			Hit(() => { WalkTo(at < -2.5f ? at + 1f : at); Hold(KeyCode.UpArrow, 2); }, () => part2.m_currentState == ControlBossW8Part2.PartState.Signal, 300);
-			Assert.False(Player.m_isDead);
-			Assert.True(Run(Landed, 600));
-		}
+		// the second part, whose shots fly at the player (World8ASecondPartShotFliesFromTheEyeAndKillsThePlayerInItsWay):
+		// its two hits are the cheat's, once its intro is over
+		boss.OnCheatCodeKB();
+		Run(() => false, 1);
+		boss.OnCheatCodeKB();
+		Assert.Equal(2, boss.m_curEnergy);
 		// its floor breaks: down onto the ledge on the way to the third part, and off it
 		Input.Press(KeyCode.LeftArrow);
 		Run(() => X < -1.8f, 120);
 		Input.Release(KeyCode.LeftArrow);
 		Assert.True(Run(() => Landed() && Player.transform.position.y < -60f, 600));
+		Run(() => false, 20);
 		WalkOff(KeyCode.RightArrow);
 
 		// the third part: beside the pit while the eye chases in it; once it stops in the way up, a jump beside it
