@@ -299,7 +299,7 @@ public class GridWorld : MonoBehaviour
 			}
 		}
 
-		if (m_playerInstance && !m_playerInstance.m_isDead)
+		if (m_playerInstance && !m_playerInstance.m_isDead && !m_endOfLevelActivated)
 		{
 			m_distanceCounter = Mathf.Max(m_distanceCounter, m_distanceOffset + new GridPos(m_playerInstance.transform.position).y);
 		}
@@ -1201,7 +1201,8 @@ public class GridWorld : MonoBehaviour
 	//************************************************************
 	public virtual bool EndOfLevelActivated()
 	{
-		if (m_endOfLevelActivated || m_gameOver)
+		// a boss level's exit opens once the fight is won
+		if (m_endOfLevelActivated || m_gameOver || (m_isBossLevel && !m_bossFightWon))
 		{
 			return false;
 		}
