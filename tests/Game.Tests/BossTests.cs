@@ -17,6 +17,8 @@ public class BossTests
 	ControlBoss Start(int world, Gadget suit)
 	{
 		m_world = PowerTests.Play(world, 8, suit);
+		// the boss's same draws each run: the scripted player does not adapt to its random choices
+		UnityEngine.Random.seed = 1;
 		m_boss = m_world.m_bossFight;
 		Assert.NotNull(m_boss);
 		return m_boss;
