@@ -93,11 +93,15 @@ public static class Program
 
 	/// <summary>What a tapped button does (NGUI's UIButtonMessage): the message to the first active
 	/// component of the type. A GameObject parameter takes the scene's active object named ARG, the
-	/// tapped button; another parameter takes ARG parsed to its type.</summary>
+	/// tapped button; another parameter takes ARG parsed to its type. A method that a scene's
+	/// UIButtonMessage sends goes only while such a button is shown with its collider on.</summary>
 	public static void Send(string typeName, string method, string arg)
 	{
 		if (NativeAnswers.Contains(method)) { System.Console.WriteLine(method + " is the native side's answer (billing, CD key, video ad): no tap gives it"); return; }
 		if (method.StartsWith("OnCheatCode") && !Debug.isDebugBuild) { System.Console.WriteLine("cheat codes work only in a development build (" + Debug.DebugBuildSetting + "=1)"); return; }
+		var buttons = Engine.Objects.SelectMany(o => o.GetComponents<UIButtonMessage>()).Where(b => b.functionName == method).ToList();
+		if (buttons.Count > 0 && !buttons.Any(b => b.gameObject.activeInHierarchy && b.gameObject.GetComponents<Collider>().Any(c => c.enabled)))
+		{ System.Console.WriteLine("no shown button sends " + method + " (hidden, or its collider is off)"); return; }
 		Type type = Engine.FindType(typeName);
 		Component target = type == null ? null : Object.FindObjectsOfType(type).Cast<Component>().FirstOrDefault();
 		if (target == null) { System.Console.WriteLine("no active " + typeName); return; }

@@ -21,6 +21,7 @@ public static partial class Scenes
 	{
 		Engine.SceneNames = Names;
 		Engine.SceneBuilder = Build;
+		Engine.SceneFilled = index => { if (index == g_Globals.m_sceneMainMenu) Art(GameObject.Find("UI Root").transform); };
 		Resources.PrefabBuilder = Resource;
 		Physics.IgnoreLayerCollision(LayerPlayer, LayerBonus);
 		Physics.IgnoreLayerCollision(LayerPlayer, LayerEnemy);
@@ -60,7 +61,6 @@ public static partial class Scenes
 				camera.AddComponent<AudioSource>();
 				Transform menu = Root("UI Root", typeof(UIManagerMain)).transform;
 				Menu(menu);
-				Art(menu);
 				break;
 			case 10:
 				camera.AddComponent<SoundMan>();
@@ -94,6 +94,12 @@ public static partial class Scenes
 	{
 		Dialogs(menu);
 		Node(menu, "Start", false, typeof(ScreenStart));
+		// the lives' and tokens' counters and the next life's timer, labels
+		var main = menu.GetComponent<UIManagerMain>();
+		main.m_lifesCounter = Node(menu, "m_lifesCounter", true, typeof(UILabel));
+		main.m_lifesCounter2 = Node(menu, "m_lifesCounter2", true, typeof(UILabel));
+		main.m_tokensCounter = Node(menu, "m_tokensCounter", true, typeof(UILabel));
+		main.m_lifeTimer = Node(menu, "m_lifeTimer", true, typeof(UILabel));
 
 		// the XP bar of the start, map and endless screens: the bar with the XP and the level, the level-up button in its place, the welcome line, the buttons and the achievements' counter
 		var xp = Node(menu, "ExpBar", true, typeof(UIExpBar)).GetComponent<UIExpBar>();
@@ -110,9 +116,9 @@ public static partial class Scenes
 		xp.m_mapAchievementsButton = Node(xp.transform, "ButtonAchievements", false);
 		xp.m_counterAchievementsPanel = Node(xp.transform, "CounterAchievements", false);
 		xp.m_counterAchievementsLabel = Node(xp.m_counterAchievementsPanel, "LabelCount", true, typeof(UILabel)).GetComponent<UILabel>();
-		menu.GetComponent<UIManagerMain>().m_expBarStatic = xp;
+		main.m_expBarStatic = xp;
 		// the bar that the achievements' XP counts up in, on its panel (else the field would take the one above)
-		menu.GetComponent<UIManagerMain>().m_expBarNotification = menu.Find("NotificationBarXP").gameObject.AddComponent<UIExpBar>();
+		main.m_expBarNotification = menu.Find("NotificationBarXP").gameObject.AddComponent<UIExpBar>();
 
 		Transform map = Node(menu, "Map", false);
 		for (int w = 1; w <= g_Globals.m_maxWorlds; w++) Node(map, "ButtonWorld" + w.ToString("D2"));
@@ -135,7 +141,9 @@ public static partial class Scenes
 		suits.normalTextures = Textures(g_Globals.m_maxSuits);
 		suits.upIcons = Textures(g_Globals.m_maxSuits);
 		suits.normalIcons = Textures(g_Globals.m_maxSuits);
-		Transform start = Node(suits.transform, "ButtonStart", true, typeof(BoxCollider));
+		Transform start = Node(suits.transform, "ButtonStart", true, typeof(BoxCollider), typeof(UIButtonMessage));
+		start.GetComponent<UIButtonMessage>().target = menu.gameObject;
+		start.GetComponent<UIButtonMessage>().functionName = "ButtonStartLevel";
 		Node(start, "Label", true, typeof(UILabel));
 		Node(start, "Background", true, typeof(UISprite));
 		suits.startGameBtn = start.gameObject;
@@ -145,7 +153,7 @@ public static partial class Scenes
 	}
 
 	/// <summary>The menu's atlas and font, blank as no art is written: the atlas lists the sprite names that the code gives the
-	/// menu's sprites, and the labels that the table builds are drawn with the font.</summary>
+	/// menu's sprites, and every label of the menu, those of its unset fields too, is drawn with the font.</summary>
 	static void Art(Transform ui)
 	{
 		Node(ui, "Atlas", true, typeof(UIAtlas)).GetComponent<UIAtlas>().spriteList = new[] { "ButtonOrange", "TabRankingSelf", "DockCounterOrange" }.Select(s => new UIAtlas.Sprite { name = s }).ToList();

@@ -232,15 +232,9 @@ public class UIManagerMain : UIManager
 	public void ButtonLevel(GameObject sender)
 	{
 		int levelNum = int.Parse(sender.name.Substring("ButtonLevel".Length));
-		int selected = g_AllWorlds.GetSelLevelNum();
-		if (!g_AllWorlds.SetSelLevelNum(levelNum))
+		if (!g_SaveData.m_curPlayer.GetLevel((g_AllWorlds.GetSelWorldNum() - 1) * g_Globals.m_maxLevelsPerWorld + levelNum - 1).IsUnlocked()
+			|| !g_AllWorlds.SetSelLevelNum(levelNum))
 			return;
-
-		if (!g_SaveData.m_curPlayer.GetLevel(g_AllLevels.GetSelLevelIndex()).IsUnlocked())
-		{
-			g_AllWorlds.SetSelLevelNum(selected);
-			return;
-		}
 
 		g_AllLevels.SetGameMode(GameMode.Story);
 		EnterGameState(GameState.ChooseSuit);

@@ -15,6 +15,8 @@ namespace UnityEngine
 	{
 		/// <summary>Builds scene N: set by the host, which holds the scene table.</summary>
 		public static Action<int> SceneBuilder;
+		/// <summary>Finishes scene N once the blank placeholders fill its unset fields, before Awake: set by the host.</summary>
+		public static Action<int> SceneFilled;
 		/// <summary>Scene names by index, for LoadLevel(name) and loadedLevelName.</summary>
 		public static string[] SceneNames = new string[0];
 		public const float FrameStep = 1f / 60f;
@@ -375,18 +377,19 @@ namespace UnityEngine
 			Application.loadedLevel = index;
 			Application.loadedLevelName = index >= 0 && index < SceneNames.Length ? SceneNames[index] : "";
 			Time.LevelLoaded();
-			BuildScene(() => SceneBuilder?.Invoke(index));
+			BuildScene(() => SceneBuilder?.Invoke(index), () => SceneFilled?.Invoke(index));
 			foreach (Component c in s_components.ToList())
 				if (!c.m_destroyed && c.gameObject.activeInHierarchy) Call(c, "OnLevelWasLoaded", index, true);
 		}
 
-		/// <summary>Builds objects with Awake held back until the inspector fields are filled.</summary>
-		public static void BuildScene(Action build)
+		/// <summary>Builds objects with Awake held back until the inspector fields are filled (and finished).</summary>
+		public static void BuildScene(Action build, Action filled = null)
 		{
 			var deferred = s_deferred = new List<Component>();
 			try { build(); }
 			finally { s_deferred = null; }
 			foreach (Component c in deferred.ToList()) FillFields(c);
+			filled?.Invoke();
 			foreach (Component c in deferred) if (!c.m_destroyed && c.gameObject.activeInHierarchy) Wake(c);
 		}
 

@@ -59,7 +59,7 @@ public class EditorAndCheatTests
 
 		var labels = (CollectLabels)Program.Helper("CollectLabels", "CollectSprites", "UI Root", new[] { "m_labelFontConsider=true", "m_labelFont=UI Root/Font" });
 		Assert.Same(labels, Program.Helper("CollectLabels", "SetSymbolStyle", "UI Root", new string[0]));
-		Assert.NotEmpty(labels.m_labelList);
+		Assert.Equal(GameObject.Find("UI Root").GetComponentsInChildren<UILabel>(true).Length, labels.m_labelList.Count);
 		Assert.All(labels.m_labelList, l => Assert.Equal(UIFont.SymbolStyle.Colored, l.symbolStyle));
 
 		// the daily sign-in's buttons show the atlas's ButtonOrange

@@ -17,7 +17,8 @@ public static class Player
 		PlayerPrefs.Reload();
 		// a new process: the boot's SaveGame loads the saved data again
 		typeof(SaveGame).GetField("m_firstLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
-		typeof(g_AllWorlds).GetField("m_selWorldNum", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
+		foreach (string selected in new[] { "m_selWorldNum", "m_selLevelNum" })
+			typeof(g_AllWorlds).GetField(selected, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
 		SignInManager.hasShowSignIn = false;
 		UIManagerMain.m_startState = GameState.Start;
 		SuitChoosePanel.suitIndex = 0;

@@ -51,6 +51,9 @@ public class PurchaseTests
 
 		// the map's level button is hidden on the start screen
 		Program.Send("UIManagerMain", "ButtonLevel", "ButtonLevel01");
+		Program.Send("UIManagerMain", "ButtonStartLevel", null);
+		Player.RunUntil(() => false, 2);
 		Assert.Equal(GameState.Start, UIManagerMain.Instance.m_state);
+		Assert.Equal(g_Globals.m_sceneMainMenu, Application.loadedLevel);
 	}
 }

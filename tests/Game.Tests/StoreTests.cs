@@ -92,6 +92,10 @@ public class StoreTests
 		Assert.Equal(1, SuitChoosePanel.suitIndex);
 		Assert.False(panel.startGameBtn.collider.enabled);
 		Assert.Equal("本关不能使用", panel.startGameBtn.transform.Find("Label").GetComponent<UILabel>().text);
+		// its start button, with the collider off, is not tapped
+		Program.Send("UIManagerMain", "ButtonStartLevel", null);
+		Player.RunUntil(() => false, 2);
+		Assert.Equal(g_Globals.m_sceneMainMenu, Application.loadedLevel);
 		panel.ButtonPre();
 		Assert.True(panel.startGameBtn.collider.enabled);
 

@@ -79,6 +79,7 @@ public class StoryTests
 		menu.ButtonLevel(GameObject.Find("ButtonLevel02"));
 
 		Assert.Equal(GameState.Map, menu.m_state);
+		Assert.Equal(-1, g_AllWorlds.GetSelLevelNum());
 		Assert.True(GameObject.Find("ButtonLevel02").transform.Find("Locked").gameObject.activeSelf);
 	}
 }
