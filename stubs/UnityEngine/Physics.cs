@@ -144,6 +144,8 @@ namespace UnityEngine
 		public const int AllLayers = -1;
 		static readonly HashSet<(Collider, Collider)> s_ignored = new HashSet<(Collider, Collider)>();
 		static HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
+		/// <summary>The share of its sliding speed that a body resting on a floor loses per second.</summary>
+		const float FloorFriction = 10f;
 
 		static IEnumerable<Collider> All(int layerMask)
 		{
@@ -210,10 +212,18 @@ namespace UnityEngine
 				rb.Integrate(dt);
 				// in steps of at most a quarter unit, so that a fast body does not pass through a tile
 				int steps = Math.Max(1, (int)Math.Ceiling(rb.velocity.magnitude * dt / 0.25f));
+				Collider floor = null;
 				for (int i = 0; i < steps; i++)
 				{
 					rb.transform.position += rb.velocity * (dt / steps);
-					PushOut(rb, colliders);
+					floor = PushOut(rb, colliders) ?? floor;
+				}
+				// the floor's friction takes a share of the speed that the body slides over it with
+				if (floor != null)
+				{
+					Vector3 slide = rb.velocity - (floor.attachedRigidbody != null ? floor.attachedRigidbody.velocity : Vector3.zero);
+					slide.y = 0f;
+					rb.velocity -= slide * Math.Min(1f, FloorFriction * dt);
 				}
 			}
 			var now = new HashSet<(Collider, Collider)>();
@@ -241,10 +251,11 @@ namespace UnityEngine
 			return ab.Intersects(b.bounds);
 		}
 
-		/// <summary>Pushes a moving body out of the solid colliders it overlaps, the largest overlap first.</summary>
-		static void PushOut(Rigidbody rb, List<Collider> colliders)
+		/// <summary>Pushes a moving body out of the solid colliders it overlaps, the largest overlap first; gives the one that it was pushed up from, its floor.</summary>
+		static Collider PushOut(Rigidbody rb, List<Collider> colliders)
 		{
-			if (!rb.detectCollisions) return;
+			Collider floor = null;
+			if (!rb.detectCollisions) return null;
 			foreach (Collider own in colliders.Where(c => !c.isTrigger && c.attachedRigidbody == rb))
 			{
 				var others = colliders.Where(c => !c.isTrigger && c.attachedRigidbody != rb && !Ignored(own, c))
@@ -257,8 +268,10 @@ namespace UnityEngine
 					v[axis] = 0f;
 					rb.transform.position += push;
 					rb.velocity = v;
+					if (axis == 1 && depth > 0f) floor = other;
 				}
 			}
+			return floor;
 		}
 
 		/// <summary>The overlap's volume, and the shallowest axis with the signed depth that separates a from b.</summary>

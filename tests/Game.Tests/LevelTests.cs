@@ -15,7 +15,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void ThePlayerStandsOnTheGroundAndWalksRightWhileTheKeyIsHeld()
+	public void ThePlayerStandsOnTheGroundWalksRightWhileTheKeyIsHeldAndComesToRestAtAColumnsCentre()
 	{
 		GridWorld world = LoadWorld1();
 		Player.RunUntil(() => false, 120);
@@ -30,8 +30,14 @@ public class LevelTests
 		Player.RunUntil(() => false, 30);
 		Input.Release(KeyCode.RightArrow);
 
-		Assert.True(player.transform.position.x > standing.x + 0.5f);
+		// at the walk's top speed (4 a second), then pulled to a column's centre, where it rests
+		Assert.True(player.transform.position.x > standing.x + 1.8f);
 		Assert.Equal(standing.y, player.transform.position.y, 2);
+		Player.RunUntil(() => false, 120);
+		float x = player.transform.position.x;
+		Assert.True(Mathf.Abs(x - Mathf.Round(x)) < 0.05f);
+		Player.RunUntil(() => false, 60);
+		Assert.Equal(x, player.transform.position.x, 2);
 	}
 
 	/// <summary>A finger held on a touch button, at its pixels that the README names.</summary>

@@ -144,7 +144,7 @@ public class PowerTests
 		GridWorld world = Play(3, 2, Gadget.Diving);
 		ControlPlayer player = world.m_playerInstance;
 
-		Hold(KeyCode.RightArrow, 30, 0);
+		Hold(KeyCode.RightArrow, 40, 0);
 		Assert.True(Player.RunUntil(() => player.m_onWater));
 		Hold(KeyCode.DownArrow, 90, 0);
 
