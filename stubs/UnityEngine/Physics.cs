@@ -1,9 +1,9 @@
 // Stand-in for Unity's physics, kept plain: a Rigidbody turns gravity and forces into velocity
 // and position at each FixedUpdate; a non-kinematic body's collider is pushed back out of the
 // non-trigger colliders that it moves into, along the shallowest axis, and its velocity on that
-// axis stops; raycasts and overlaps test colliders' bounds, and a ray ignores a collider that
-// holds its origin; trigger and collision messages are sent when two bounds begin or stop
-// overlapping.
+// axis stops, and a floor that it rests on takes a share of its sliding speed; raycasts and
+// overlaps test colliders' bounds, and a ray ignores a collider that holds its origin; trigger and
+// collision messages are sent when two bounds begin or stop overlapping.
 using System;
 using System.Collections.Generic;
 using System.Linq;
