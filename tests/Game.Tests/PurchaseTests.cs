@@ -49,7 +49,7 @@ public class PurchaseTests
 		Assert.Equal(diamonds, g_SaveData.m_curPlayer.GetTokens());
 		Assert.False(g_SaveData.m_curPlayer.GetLevel(g_Globals.m_maxLevelsPerWorld).IsUnlocked());
 
-		// the map's level button is hidden on the start screen
+		// the map's level button and the suit choice's start button are hidden on the start screen
 		Program.Send("UIManagerMain", "ButtonLevel", "ButtonLevel01");
 		Program.Send("UIManagerMain", "ButtonStartLevel", null);
 		Player.RunUntil(() => false, 2);
