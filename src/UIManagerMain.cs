@@ -209,14 +209,14 @@ public class UIManagerMain : UIManager
 
 	/// <summary>
 	/// Each level button of the selected world shows the level locked, or open with its stars and
-	/// high score. A level's save slot is its index in the story.
+	/// high score.
 	/// </summary>
 	void RefreshMapLevels()
 	{
 		for (int l = 1; l <= g_Globals.m_maxLevelsPerWorld; l++)
 		{
 			Transform button = FindTransform("ButtonLevel" + l.ToString("D2"), transform);
-			LevelSaveData level = g_SaveData.m_curPlayer.GetLevel((g_AllWorlds.GetSelWorldNum() - 1) * g_Globals.m_maxLevelsPerWorld + l - 1);
+			LevelSaveData level = MapLevel(l);
 			NGUITools.SetActive(FindTransform("Locked", button).gameObject, !level.IsUnlocked());
 			Transform open = FindTransform("Unlocked", button);
 			NGUITools.SetActive(open.gameObject, level.IsUnlocked());
@@ -226,14 +226,21 @@ public class UIManagerMain : UIManager
 	}
 
 	/// <summary>
+	/// The save of the selected world's level number levelNum: a level's save slot is its index in the story.
+	/// </summary>
+	static LevelSaveData MapLevel(int levelNum)
+	{
+		return g_SaveData.m_curPlayer.GetLevel((g_AllWorlds.GetSelWorldNum() - 1) * g_Globals.m_maxLevelsPerWorld + levelNum - 1);
+	}
+
+	/// <summary>
 	/// Level buttons are named "ButtonLevel" and the level number of the selected world, as
 	/// "ButtonLevel03". An unlocked level goes on to the suit choice; a locked one leaves the selection.
 	/// </summary>
 	public void ButtonLevel(GameObject sender)
 	{
 		int levelNum = int.Parse(sender.name.Substring("ButtonLevel".Length));
-		if (!g_SaveData.m_curPlayer.GetLevel((g_AllWorlds.GetSelWorldNum() - 1) * g_Globals.m_maxLevelsPerWorld + levelNum - 1).IsUnlocked()
-			|| !g_AllWorlds.SetSelLevelNum(levelNum))
+		if (!MapLevel(levelNum).IsUnlocked() || !g_AllWorlds.SetSelLevelNum(levelNum))
 			return;
 
 		g_AllLevels.SetGameMode(GameMode.Story);
