@@ -23,7 +23,7 @@ public class AdjustSuitsGrid : MonoBehaviour
 
         // m_difference is the width beyond the cap. Half of it is added to the x offset, which
         // recentres the capped grid.
-        m_difference = Mathf.Max(screenWidth - m_maxScreenWidth, 0);
+        m_difference = m_maxScreenWidth > 0 ? Mathf.Max(screenWidth - m_maxScreenWidth, 0) : 0;
         if (m_maxScreenWidth > 0)
         {
             screenWidth = Mathf.Min(screenWidth, (int)m_maxScreenWidth);
