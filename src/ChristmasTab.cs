@@ -51,6 +51,10 @@ public class ChristmasTab : MonoBehaviour {
 					btnLottery.transform.FindChild("Label").GetComponent<UILabel>().text = "已抽奖";
 				}
 			}
+			else
+			{
+				btnLottery.GetComponent<BoxCollider>().enabled = true;
+			}
 		}
 	}
 
