@@ -601,7 +601,10 @@ public class ControlBossW4 : ControlBoss
 			{
 				m_doubleSpeedTimer = 2.5f;
 			}
-			m_difficulty++;
+			if (m_stateTimer <= 0.0f)
+			{
+				m_difficulty++;
+			}
 			break;
 		}
 
