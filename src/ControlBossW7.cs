@@ -445,7 +445,7 @@ public class ControlBossW7 : ControlBoss
         m_charVisual.gameObject.GetComponent<AudioSource>().volume = Mathf.Max(0, Mathf.Min(m_lavaVolume, 1.0f));
 
         // Hit timer.
-        m_bossInvulnerableTime -= dt;
+        m_bossInvulnerableTime = Mathf.Max(0.0f, m_bossInvulnerableTime - dt);
     }
 
     private void Update()
