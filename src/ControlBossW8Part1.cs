@@ -569,12 +569,13 @@ class ControlBossW8Part1 : ControlBase
 				{
 					
 					ControlPlayer p = colliders[i].gameObject.GetComponent<ControlPlayer>();
-					if (p != null && !p.m_onGround)
+					if (p != null && !p.m_onGround && m_main.m_isVulnerable)
 					{
 						if( p.transform.position.y > m_main.m_eye.transform.position.y + 0.5f)
 						{							
 							p.rigidbody.AddRelativeForce( new Vector3( 0f, 2500f, 0f));
 							Die( DieMode.SmashCharacter);
+							return;
 						}
 						
 					}
