@@ -473,6 +473,7 @@ class ControlBossW8Part2 : ControlBase
 
 					m_main.m_eye.SetVisible(true);
 					m_main.m_eye.SetFire(false);
+					break;
 				}				
 				
 				EnterPartState(PartState.Throw);
