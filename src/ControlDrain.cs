@@ -21,6 +21,10 @@ public class ControlDrain : ControlBase
 			m_tile = m_world.FindTile (transform);
 		}
 
+		if (m_tile == null) {
+			return;
+		}
+
 		if (m_visualDrainFull == null && m_tile.m_cube != null) {
 			m_visualDrainFull = FindTransform ("Tile_DrainFull", m_tile.m_cube);
 		}
