@@ -154,6 +154,7 @@ public class ControlFireball : ControlProjectile
 		// A disabled fireball neither explodes nor counts.
 		if (!enabled)
 			return 0;
+		enabled = false;
 		
 		SoundMan.Play(m_sndHit, transform.position);
 		
