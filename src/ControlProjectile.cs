@@ -40,7 +40,10 @@ public class ControlProjectile : ControlBase
 		// Launch sets this to 2. While it stays above 0, the shot neither moves nor checks the
 		// grid.
 		if(m_updateGrid > 0)
+		{
+			m_updateGrid--;
 			return;
+		}
 
 		if (m_type != ProjectileType.Ball) {
 			transform.localPosition += (Vector3.right * m_DirH + Vector3.up * m_DirV).normalized * m_speed * Time.deltaTime;
