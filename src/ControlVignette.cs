@@ -65,7 +65,7 @@ public class ControlVignette : ControlBase
         {
             m_animTime += d;
             // An ending clip never clears m_animIndex, so it stays on screen.
-            if (m_animTime > m_animations[m_animIndex].GetMaxTime() && !m_ending)
+            if (m_animTime > m_animDuration && !m_ending)
             {
                 m_animIndex = -1;
             }
