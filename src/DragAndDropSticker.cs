@@ -120,7 +120,7 @@ public class DragAndDropSticker : IgnoreTimeScale
 			
 			
 		    Collider targetCollider = UICamera.lastHit.collider;
-		 	StickerPicture    picture = NGUITools.FindInParents<StickerPicture>(targetCollider.gameObject);
+		 	StickerPicture    picture = targetCollider != null ? NGUITools.FindInParents<StickerPicture>(targetCollider.gameObject) : null;
 				   
 		    if(m_stickerPiece != null && picture != null 
 				&& m_stickerPiece.m_stickerNumber == picture.m_stickerNumber
