@@ -65,6 +65,7 @@ public class GameSaveData : BaseSaveData
 	public void SetLives(int number)
 	{
 		m_lives = number;
+		if (m_lives >= g_Globals.MaxLives()) m_nextLifeTimestamp = 0;
 	}
 	public int GetLives()
 	{
@@ -199,6 +200,7 @@ public class GameSaveData : BaseSaveData
 		if (m_lives < g_Globals.MaxLives())
 		{
 			m_lives++;
+			if (m_lives >= g_Globals.MaxLives()) m_nextLifeTimestamp = 0;
 			g_SaveData.Save();
 			return true;
 		}
