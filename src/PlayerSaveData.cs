@@ -1012,9 +1012,8 @@ public class PlayerSaveData : BaseSaveData
         int count = 0;
         for (int s = 0; s < 10; ++s)
         {
-            // Both Locked and Super suits count here, because this counts every suit that is not
-            // Normal.
-            if (m_suitTypes[s] != SuitType.Normal)
+            // Only Super suits count here.
+            if (m_suitTypes[s] == SuitType.Super)
             {
                 ++count;
             }
@@ -1291,13 +1290,16 @@ public class PlayerSaveData : BaseSaveData
 
     public int OpenStickerPack()
     {
-        if (m_stickerPacks.Count > 0)
+        for (int i = 0; i < m_stickerPacks.Count; ++i)
         {
-            // The pack is removed from the list, not negated, so Merge can bring it back from a
-            // copy where it is still unopened.
-            int firstPackIndex = m_stickerPacks[0];
-            m_stickerPacks.RemoveAt(0);
-            return firstPackIndex;
+            // The pack is negated, not removed, so Merge keeps it opened and its id stays taken.
+            if (m_stickerPacks[i] > 0)
+            {
+                int firstPackIndex = m_stickerPacks[i];
+                m_stickerPacks[i] = -firstPackIndex;
+                SetDirty();
+                return firstPackIndex;
+            }
         }
         return -1;
     }
