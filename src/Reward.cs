@@ -32,7 +32,7 @@ public class Reward : MonoBehaviour {
         tp = transform.FindChild("StarGate").GetComponent<TweenPosition>();
         bt = GetComponent<UIButton>();
         label = transform.FindChild("StarGate/Label").GetComponent<UILabel>();
-        KEY += this.gameObject.name;
+        KEY = "StarReward_" + this.gameObject.name;
         totalStars = ChallengeManager._instance.GetTotalStarsTakenCount(4);
         label.text = string.Empty + starNum;
         initReward();
