@@ -142,7 +142,7 @@ public class LevelSaveData : BaseSaveData {
     if (suitType == SuitType.Super) combined |= 1u << (suit+16);
 
     // Only marks dirty when at least one of the combined bits was not yet set.
-    if ((m_playedSuits & combined) == 0) {
+    if ((m_playedSuits & combined) != combined) {
       m_playedSuits |= combined;
       SetDirty();
     }
