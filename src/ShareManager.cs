@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class ShareManager : MonoBehaviour
 {
@@ -39,7 +40,17 @@ public class ShareManager : MonoBehaviour
 
 	public static void OpenShareWithImage(string word)
 	{
-        Application.CaptureScreenshot("Sceenshot.png");
+        Instance.StartCoroutine(ShareScreenshot(word));
+	}
+
+	private static IEnumerator ShareScreenshot(string word)
+	{
+		yield return new WaitForEndOfFrame();
+		Texture2D tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+		tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+		tex.Apply();
+		System.IO.File.WriteAllBytes(Application.persistentDataPath+"/Sceenshot.png", tex.EncodeToPNG());
+		Destroy(tex);
 		Social.OpenShareWithImagePath (platforms, word, Application.persistentDataPath+"/Sceenshot.png", callback);
 	}
 

@@ -41,7 +41,6 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(int index) { return Engine.LoadAsync(index); }
 		public static AsyncOperation LoadLevelAsync(string name) { int i = Engine.SceneIndex(name); return i < 0 ? null : Engine.LoadAsync(i); }
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-		public static void CaptureScreenshot(string filename) { File.WriteAllBytes(Path.Combine(persistentDataPath, filename), new byte[0]); }
 		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 
