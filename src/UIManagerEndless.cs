@@ -898,7 +898,7 @@ public class UIManagerEndless : UIManagerHUD
 									}
 									else
 									{
-										EnterScoreState( ScoreState.NewHighScore );
+										EnterScoreState( ScoreState.ShowXP );
 									}
 								}
 								
@@ -930,7 +930,7 @@ public class UIManagerEndless : UIManagerHUD
 								}
 								
 								//gain xp
-								if ( m_addXP )
+								else if ( m_addXP )
 								{
 									// During the drain the target is below the current value; the
 									// phase ends only once the truncated current value equals the
