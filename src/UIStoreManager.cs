@@ -135,6 +135,7 @@ public class UIStoreManager : MonoBehaviour
         set
         {
             PlayerPrefs.SetInt("HasGetReparation", value ? 1 : 0);
+            PlayerPrefs.Save();
         }
     }
 
