@@ -907,7 +907,9 @@ public class WaterArea : ControlBase {
 					amountSum+=m_liquidGrid[y,i];
 				}
 				int columnCnt = endCell - startCell + 1;
-				if (amountSum >= columnCnt*m_smallValue) {
+				if (columnCnt == 1) {
+					m_liquidGrid[y,startCell] = Mathf.Max (m_smallValue, amountSum);
+				} else if (amountSum >= columnCnt*m_smallValue) {
 					float invSum = 1/equalSum;
 					for (int i=startCell; i<=endCell; i++) {
 						sim2Row[i]*=invSum;
