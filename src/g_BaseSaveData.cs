@@ -129,9 +129,9 @@ public static class g_SaveData
 			if (data.LoadFromPlayerPrefs("Player_" + i))
 			{
 				m_allPlayers.Add(data);
-				// Uses i as a list index, but a player that failed to load is skipped. After such
-				// a failure, later indices can point past the list or to the wrong profile.
-				if (i == playerIndex) m_curPlayer = m_allPlayers[i];
+				// i is the saved slot index, so the loaded object itself becomes current even when
+				// an earlier player failed to load and was skipped.
+				if (i == playerIndex) m_curPlayer = data;
 			} else
 			{
                 Console.LogError("Load player error: " + i);
