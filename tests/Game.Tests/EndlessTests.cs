@@ -104,6 +104,19 @@ public class EndlessTests
 	}
 
 	[Fact]
+	public void ARunThatEndsWithPointsButNoGemsNorHeartsGivesAllItsPointsAsXP()
+	{
+		UIManagerEndless ui = StartRun(Choose("SuitCardArrow"));
+		GridWorld world = Camera.main.GetComponent<GridWorld>();
+		Assert.True(Player.RunUntil(() => world.m_playerInstance != null));
+		GridWorld.m_pointsCounter = 50;
+		DieAtTheStart(world);
+		Assert.Equal(0, GridWorld.m_gemsCounter);
+		Assert.True(Player.RunUntil(() => ui.m_scoreState == ScoreState.NewHighScore));
+		Assert.Equal(50, g_SaveData.m_curPlayer.GetXP());
+	}
+
+	[Fact]
 	public void ALevelUpPlaysTheBonusStageWhoseGemsCountAsXPAndReturnsToTheScreenItLeft()
 	{
 		UIManagerMain menu = Menu();
