@@ -124,6 +124,26 @@ public class PowerTests
 	}
 
 	[Fact]
+	public void AFireballThatExplodesSetsOffTheOneBesideItAndEachExplodesOnce()
+	{
+		GridWorld world = Play(7, 2, Gadget.Fire);
+		ControlPlayer player = world.m_playerInstance;
+		ControlFireball[] fireballs = new[] { 0f, 1f }.Select(x =>
+		{
+			var fireball = (Transform)Object.Instantiate(world.m_fireball, player.transform.position + Vector3.right * x, Quaternion.identity);
+			fireball.parent = world.m_entitiesRoot.transform;
+			fireball.GetComponent<ControlFireball>().Launch(1, 0, player, world, Vector3.zero);
+			return fireball.GetComponent<ControlFireball>();
+		}).ToArray();
+
+		// the first counts itself and the second, which exploded with it and does not again
+		Assert.True(fireballs[0].Die(DieMode.Alone) >= 2);
+		Assert.Equal(0, fireballs[1].Die(DieMode.Bomb));
+		Player.RunUntil(() => false, 2);
+		Assert.All(fireballs, f => Assert.True(f == null));
+	}
+
+	[Fact]
 	public void WingsFlyThePlayerUpTheShaft()
 	{
 		GridWorld world = Play(1, 5, Gadget.Wings);
