@@ -333,6 +333,8 @@ public class BossTests
 
 		// the third part: beside the pit while the eye chases in it; once it stops in the way up, a jump beside it
 		Assert.True(Run(() => Landed() && Player.transform.position.y < -70f, 600));
+		// the second part is over: its eye neither sweeps nor fires again
+		Assert.Equal(ControlBossW8Part2.PartState.Null, part2.m_currentState);
 		while (boss.m_curEnergy > 0)
 		{
 			Assert.True(Run(() => part3.m_currentState == ControlBossW8Part3.PartState.WaitHit, 3000));
