@@ -72,6 +72,18 @@ public class AlbumTests
 	}
 
 	[Fact]
+	public void ALevelsPackOnceOpenedIsNotGivenAgainByTheLevel()
+	{
+		Player.Start();
+		Assert.True(Player.RunUntil(() => Application.loadedLevel == g_Globals.m_sceneMainMenu));
+		PlayerSaveData player = g_SaveData.m_curPlayer;
+		Assert.True(player.AddStickerPack(0));
+		Assert.Equal(1, player.OpenStickerPack());
+		Assert.False(player.AddStickerPack(0));
+		Assert.Equal(0, player.GetStickerPacksToOpen());
+	}
+
+	[Fact]
 	public void StickersDraggedOntoTheirCellsCompleteAPageThatGivesItsRewardAndStaysComplete()
 	{
 		Player.Start();
