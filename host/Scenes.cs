@@ -59,8 +59,7 @@ public static partial class Scenes
 				break;
 			case 1:
 				camera.AddComponent<AudioSource>();
-				Transform menu = Root("UI Root", typeof(UIManagerMain)).transform;
-				Menu(menu);
+				Menu(Root("UI Root", typeof(UIManagerMain)).transform);
 				break;
 			case 10:
 				camera.AddComponent<SoundMan>();
