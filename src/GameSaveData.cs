@@ -199,8 +199,7 @@ public class GameSaveData : BaseSaveData
 	{
 		if (m_lives < g_Globals.MaxLives())
 		{
-			m_lives++;
-			if (m_lives >= g_Globals.MaxLives()) m_nextLifeTimestamp = 0;
+			SetLives(m_lives + 1);
 			g_SaveData.Save();
 			return true;
 		}
