@@ -198,7 +198,7 @@ public class ControlEnemy : ControlBase {
 					if (m_shootMode != EnemyShootMode.Never) {
 						m_shootMode = EnemyShootMode.PlayerOnSightColumn;
 					}
-					rigidbody.constraints |= RigidbodyConstraints.FreezePositionX;
+					rigidbody.constraints |= RigidbodyConstraints.FreezePositionY;
 					if (botBlocked)
 					{
 						m_dirWall = 1;
@@ -218,7 +218,7 @@ public class ControlEnemy : ControlBase {
 						m_shootMode = EnemyShootMode.PlayerOnSightLine;
 					}
 					
-					rigidbody.constraints |= RigidbodyConstraints.FreezePositionY;
+					rigidbody.constraints |= RigidbodyConstraints.FreezePositionX;
 					if (rightBlocked)
 					{
 						m_dirWall = 1;

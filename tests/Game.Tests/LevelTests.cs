@@ -40,6 +40,24 @@ public class LevelTests
 		Assert.Equal(x, player.transform.position.x, 2);
 	}
 
+	[Fact]
+	public void AWallCrawlerSetOffAlongTheFloorCrawlsAlongIt()
+	{
+		GridWorld world = PowerTests.Play(1, 2, Gadget.None);
+		GridPos cell = new GridPos(5, 1);
+		int[,] ia = g_AllLevels.GetSelLevel().GetIALayer().m_tiles;
+		ia[cell.y, cell.x] = (int)EntityType.switch_right;
+		try
+		{
+			Transform crawler = (Transform)Object.Instantiate(world.m_enemy, cell.GridToVector3(), Quaternion.identity);
+			crawler.GetComponent<ControlEnemy>().m_behavior = EnemyBehavior.WallMove;
+			Player.RunUntil(() => false, 90);
+			Assert.True(crawler.position.x > cell.GridToVector3().x + 0.3f);
+			Assert.Equal(cell.GridToVector3().y, crawler.position.y, 2);
+		}
+		finally { ia[cell.y, cell.x] = 0; }
+	}
+
 	/// <summary>A finger held on a touch button, at its pixels that the README names.</summary>
 	static void Touch(float x, int frames, int after = 30)
 	{
