@@ -133,30 +133,29 @@ public class LevelLayer
                 int k = m_width - 1;
                 for (; j < m_width; j++)
                 {
+                    copy.m_tiles[i,k] = m_tiles[i,j];
                     if (m_name == "scenery")
                     {
                         if (m_tiles[i, j] == (int)EntityType.bg_right)
                         {
-                            // This writes into this layer's own tiles, not into the copy.
-                            m_tiles[i, j] = (int)EntityType.bg_left;
+                            copy.m_tiles[i, k] = (int)EntityType.bg_left;
                         }
                         else if (m_tiles[i, j] == (int)EntityType.bg_left)
                         {
-                            m_tiles[i, j] = (int)EntityType.bg_right;
+                            copy.m_tiles[i, k] = (int)EntityType.bg_right;
                         }
                     }
                     else if (m_name == "ia")
                     {
                         if (m_tiles[i, j] == (int)EntityType.switch_right)
                         {
-                            m_tiles[i, j] = (int)EntityType.switch_left;
+                            copy.m_tiles[i, k] = (int)EntityType.switch_left;
                         }
                         else if (m_tiles[i, j] == (int)EntityType.switch_left)
                         {
-                            m_tiles[i, j] = (int)EntityType.switch_right;
+                            copy.m_tiles[i, k] = (int)EntityType.switch_right;
                         }
                     }
-                    copy.m_tiles[i,k] = m_tiles[i,j];
                     k--;
                 }
             }

@@ -77,6 +77,15 @@ public class EndlessTests
 	}
 
 	[Fact]
+	public void AMirroredCopyOfALayerTurnsItsSidesAndLeavesTheLayerAsItWas()
+	{
+		LevelLayer ia = new LevelLayer { m_name = "ia", m_width = 3, m_height = 1, m_tiles = new int[,] { { (int)EntityType.switch_right, 0, 7 } } };
+		for (int i = 0; i < 2; i++)
+			Assert.Equal(new int[,] { { 7, 0, (int)EntityType.switch_left } }, ia.GetCopy(true).m_tiles);
+		Assert.Equal(new int[,] { { (int)EntityType.switch_right, 0, 7 } }, ia.m_tiles);
+	}
+
+	[Fact]
 	public void ARunWithOnlyTheBombChosenStartsAsTheBomb()
 	{
 		UIManagerMain menu = Choose("SuitCardBomb");
