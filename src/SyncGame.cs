@@ -54,14 +54,13 @@ public class SyncGame : MonoBehaviour
 		
 	public void Awake()
 	{
-		m_monoBehaviour = this;
-		
 		if (m_instance)
 		{
 			DestroyImmediate(gameObject);
 		}
 		else
 		{
+			m_monoBehaviour = this;
 			DontDestroyOnLoad(gameObject);
 			m_instance = this;
 			g_FacebookSync.Awake();
@@ -726,7 +725,8 @@ public class SyncGame : MonoBehaviour
 		{
 			m_testConnectivityLastTime = Time.realtimeSinceStartup;
 			WWW req = new WWW(testUrl);
-			m_lastConnectivityStatus = string.IsNullOrEmpty(req.error);
+			while (!req.isDone && Time.realtimeSinceStartup - m_testConnectivityLastTime < m_webRequestTimeOutSeconds) { }
+			m_lastConnectivityStatus = req.isDone && string.IsNullOrEmpty(req.error);
 		}
 		return m_lastConnectivityStatus;
 	}
