@@ -80,6 +80,14 @@ public class SuitChoosePanel : MonoBehaviour
             suitIndex = GetExclusiveLevelSuitIndex();
         }
 
+        // Both buttons are looked up by scene path only when they are not assigned, before
+        // Refresh dereferences them.
+        if (buttonPre == null || buttonNext == null)
+        {
+            buttonPre = GameObject.Find("SuitChoosePanel/Anchor_C/ButtonPreAndNext/ButtonPre");
+            buttonNext = GameObject.Find("SuitChoosePanel/Anchor_C/ButtonPreAndNext/ButtonNext");
+        }
+
         Refresh();
 
         if (g_AllLevels.GetSelLevel().IsExclusiveLevel() || level.m_allowedSuits.Length == 1)
@@ -107,14 +115,6 @@ public class SuitChoosePanel : MonoBehaviour
         }
 
         buttonAlbum.SetActive(false);
-
-        // Both buttons are looked up by scene path only when they are not assigned. Refresh
-        // dereferences them, so the first Refresh in OnEnable needs them set in the inspector.
-        if (buttonPre == null || buttonNext == null)
-        {
-            buttonPre = GameObject.Find("SuitChoosePanel/Anchor_C/ButtonPreAndNext/ButtonPre");
-            buttonNext = GameObject.Find("SuitChoosePanel/Anchor_C/ButtonPreAndNext/ButtonNext");
-        }
     }
 
     private void OnDisable()

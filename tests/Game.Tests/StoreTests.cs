@@ -98,6 +98,17 @@ public class StoreTests
 		Assert.Equal(g_Globals.m_sceneMainMenu, Application.loadedLevel);
 		panel.ButtonPre();
 		Assert.True(panel.startGameBtn.collider.enabled);
+		// arrows left unset in the inspector are found by their path before the panel refreshes them
+		Transform arrows = new GameObject("ButtonPreAndNext").transform;
+		arrows.parent = new GameObject("Anchor_C").transform;
+		arrows.parent.parent = new GameObject("SuitChoosePanel").transform;
+		new GameObject("ButtonPre").transform.parent = arrows;
+		new GameObject("ButtonNext").transform.parent = arrows;
+		panel.buttonPre = panel.buttonNext = null;
+		panel.gameObject.SetActive(false);
+		panel.gameObject.SetActive(true);
+		Assert.Equal("ButtonNext", panel.buttonNext.name);
+		Assert.False(panel.buttonPre.activeSelf);
 
 		menu.ButtonSuits();
 		Player.RunUntil(() => false, 5);
